@@ -30,7 +30,7 @@ public class BillingManager : MonoBehaviour {
     /// missed.
     /// </summary>
     private void Start() {
-        if (AppData.Platform == AppData.ePlatform.Google) {
+        if (AppData.Platform == AppData.ePlatform.PlayStore) {
             AndroidInAppPurchaseManager.ActionProductPurchased += OnProductPurchased;
             AndroidInAppPurchaseManager.ActionProductConsumed += OnProductConsumed;
             AndroidInAppPurchaseManager.ActionBillingSetupFinished += OnBillingConnected;
@@ -136,7 +136,7 @@ public class BillingManager : MonoBehaviour {
     public void Purchase(string item) {
         Tapjoy.TrackEvent("IAP", "Purchase", item);
 
-        if (AppData.Platform == AppData.ePlatform.Google) {
+        if (AppData.Platform == AppData.ePlatform.PlayStore) {
             SA_Singleton<AndroidInAppPurchaseManager>.Instance.Purchase(item);
         }
     }
@@ -144,8 +144,8 @@ public class BillingManager : MonoBehaviour {
     public string Price(string item) {
         string price = string.Empty;
 
-        if (AppData.Platform == AppData.ePlatform.Google) {
-            GoogleProductTemplate product = SA_Singleton<AndroidInAppPurchaseManager>.Instance.Inventory.GetProductDetails(item);
+        if (AppData.Platform == AppData.ePlatform.PlayStore) {
+            GoogleProductTemplate product = SA_Singleton<AndroidInAppPurchaseManager>.Instance.inventory.GetProductDetails(item);
             price = (product == null) ? string.Empty : product.Price.ToString();
         }
 

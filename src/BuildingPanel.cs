@@ -202,7 +202,7 @@ public class BuildingPanel : SSingleton<BuildingPanel>, IEnhancedScrollerDelegat
         {
             txtNextBuilding.text = "-";
         }
-        else if (!UserData.Current.Tutorials[(int)Tutorial.Collect])
+        else if (!UserData.Current.Tutorials[UserData.TUTORIAL_BUILDING_INCOME])
         {
 
             // Hand 0 shows while the full building is not the one on screen. Hand 1 shows once it
@@ -224,7 +224,7 @@ public class BuildingPanel : SSingleton<BuildingPanel>, IEnhancedScrollerDelegat
         btnNext.interactable = false;
         particleNext.SetActive(false);
 
-        if (!UserData.Current.Tutorials[(int)Tutorial.Collect])
+        if (!UserData.Current.Tutorials[UserData.TUTORIAL_BUILDING_INCOME])
         {
             imgHand[0].SetActive(false);
             imgHand[1].SetActive(false);
@@ -258,9 +258,9 @@ public class BuildingPanel : SSingleton<BuildingPanel>, IEnhancedScrollerDelegat
         UserData.Current.BuildingIncome[current.index] = TimeManager.CurrentTime;
         destIncome = 0f;
 
-        if (!UserData.Current.Tutorials[(int)Tutorial.Collect])
+        if (!UserData.Current.Tutorials[UserData.TUTORIAL_BUILDING_INCOME])
         {
-            UserData.Current.Tutorials[(int)Tutorial.Collect] = true;
+            UserData.Current.Tutorials[UserData.TUTORIAL_BUILDING_INCOME] = true;
             imgHand[0].SetActive(false);
             imgHand[1].SetActive(false);
         }

@@ -290,7 +290,7 @@ public class DailyPopup : BasePopup<DailyPopup>, IEnhancedScrollerDelegate
             // Schedules a reminder INTERVAL seconds ahead and keeps its id so it can be cancelled
             // later.
             if (UserData.Current.PushMessage)
-                UserData.Current.PushIdDaily = AndroidNotificationManager.instance.ScheduleLocalNotification(GoogleDocsLocalization.Instance.Get("local_push_title"), GoogleDocsLocalization.Instance.Get("local_push_daily_desc"), (int)INTERVAL);
+                UserData.Current.PushIdDaily = AndroidNotificationManager.Instance.ScheduleLocalNotification(GoogleDocsLocalization.Instance.Get("local_push_title"), GoogleDocsLocalization.Instance.Get("local_push_daily_desc"), (int)INTERVAL);
         }
 
         txtTimer.text = TimeManager.ToString(UserData.Current.DailyTime + INTERVAL - TimeManager.CurrentTime, TimeManager.TimeFormat.HMS);

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
+using UTIL;
 
 public class GamePanel : BasePanel
 {
@@ -638,7 +639,7 @@ public class GamePanel : BasePanel
     {
         // Switching auto on while the dice are idle spends a roll at once. Later rolls come from
         // OnMoved.
-        if (isOn && UIDice.Instance.State == UIDice.eState.Stop)
+        if (isOn && UIDice.Instance.State == UIDice.eDiceState.Idle)
         {
             if (UserData.Current.Rolls > 0)
             {

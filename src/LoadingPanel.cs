@@ -44,18 +44,18 @@ public class LoadingPanel : MonoBehaviour
         {
             GetFacebookInfo();
         }
-        else if (UserData.Current.LoginType == UserData.LOGIN_TYPE_GUEST)
+        else if (UserData.Current.LoginType == UserData.LOGIN_GUEST)
         {
-            loginType = UserData.LOGIN_TYPE_GUEST;
+            loginType = UserData.LOGIN_GUEST;
             Login();
         }
-		else if (UserData.Current.LoginType == UserData.LOGIN_TYPE_GOOGLE|| UserData.LastLogin == UserData.LOGIN_TYPE_GOOGLE)
+		else if (UserData.Current.LoginType == UserData.LOGIN_GOOGLE|| UserData.LastLogin == UserData.LOGIN_GOOGLE)
         {
             if (SA_Singleton<GooglePlayConnection>.Instance.IsConnected)
             {
                 UserData.Current.GoogleID = SA_Singleton<GooglePlayManager>.Instance.player.playerId;
                 UserData.Current.Name = SA_Singleton<GooglePlayManager>.Instance.player.name;
-                loginType = UserData.LOGIN_TYPE_GOOGLE;
+                loginType = UserData.LOGIN_GOOGLE;
                 Login();
             }
             else
@@ -93,10 +93,10 @@ public class LoadingPanel : MonoBehaviour
                 // IDs are present.
                 switch (loginType)
                 {
-                    case UserData.LOGIN_TYPE_FACEBOOK:
+                    case UserData.LOGIN_FACEBOOK:
                         UserData.Current.GoogleID = string.Empty;
                         break;
-                    case UserData.LOGIN_TYPE_GOOGLE:
+                    case UserData.LOGIN_GOOGLE:
                         UserData.Current.FacebookID = string.Empty;
                         break;
                 }
@@ -130,7 +130,7 @@ public class LoadingPanel : MonoBehaviour
                     {
                         UserData.Current.GoogleID = SA_Singleton<GooglePlayManager>.Instance.player.playerId;
                         UserData.Current.Name = SA_Singleton<GooglePlayManager>.Instance.player.name;
-                        loginType = UserData.LOGIN_TYPE_GOOGLE;
+                        loginType = UserData.LOGIN_GOOGLE;
                         Login();
                     }
                     else
@@ -161,7 +161,7 @@ public class LoadingPanel : MonoBehaviour
             case 2:
                 {
                     UserData.Current.Name = "Guest";
-                    loginType = UserData.LOGIN_TYPE_GUEST;
+                    loginType = UserData.LOGIN_GUEST;
                     Login();
                 }
                 break;
@@ -183,7 +183,7 @@ public class LoadingPanel : MonoBehaviour
             {
                 UserData.Current.Image = obj;
 
-                loginType = UserData.LOGIN_TYPE_GOOGLE;
+                loginType = UserData.LOGIN_GOOGLE;
                 Login();
             };
         }
@@ -237,7 +237,7 @@ public class LoadingPanel : MonoBehaviour
         {
             UserData.Current.Image = result_picture.Texture;
 
-            loginType = UserData.LOGIN_TYPE_FACEBOOK;
+            loginType = UserData.LOGIN_FACEBOOK;
             Login();
         });
     }

@@ -75,11 +75,11 @@ public class RankingPanel : SSingleton<RankingPanel>, IEnhancedScrollerDelegate
         // update.
         if (UserController.Ranking.Count == 0)
         {
-            UserController.GetRanking(new pBase());
+            UserController.GetRanking(new pBase(), null);
         }
         else
         {
-            UserController.UpdateScore(new pBase());
+            UserController.UpdateScore(new pBase(), null);
         }
     }
 

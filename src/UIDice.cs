@@ -225,6 +225,6 @@ public class UIDice : MonoBehaviour
     {
         // The dice upgrade level indexes matDice, so matDice needs an entry for every level that
         // can be reached.
-        renderer.material = matDice[UserData.Current.UpgradeLevel[(int)ShopData.eType.Dice]];
+        renderer.material = matDice[UserData.Current.UpgradeLevel[UserData.UPGRADE_DICE]];
     }
 }

@@ -25,7 +25,7 @@ public class UIMissionItem : EnhancedScrollerCellView
 		this.data = data;
 
 		this.imgBackground.sprite = SSingleton<SpriteManager>.Instance.ListLine[dataIndex % 2];
-		this.imgIcon.sprite = this.data.type == MissionData.eType.Gems ? SSingleton<SpriteManager>.Instance.ShopGems[0] : SSingleton<SpriteManager>.Instance.ShopRolls[0];
+		this.imgIcon.sprite = this.data.type == MissionData.eType.Gem ? SSingleton<SpriteManager>.Instance.ShopGems[0] : SSingleton<SpriteManager>.Instance.ShopRolls[0];
 
 		int count = this.data.goals.Length;
 		// The prefab holds five stars, so at most five goal tiers can be shown; a goals array
@@ -195,7 +195,7 @@ public class UIMissionItem : EnhancedScrollerCellView
 		int clearCount = UserData.Current.MissionComplete[this.data.index];
 		UserData.Current.MissionComplete[this.data.index]++;
 
-		if (this.data.type == MissionData.eType.Gems)
+		if (this.data.type == MissionData.eType.Gem)
 		{
 			UserData.Current.Gem += this.data.rewards[clearCount];
 

@@ -56,14 +56,14 @@ public class UIRoom : MonoBehaviour
                     imgIcon.sprite = RoomManager.Instance.texWhite[type % 10];
                     // Reward example: type 13 at league 2 with score level 1 gives 3 * 100 * 100 *
                     // 1.5 = 45000.
-                    Value = (type % 10) * 100 * Mathf.Pow(10, UserData.Current.League) * (1f + UserData.Current.UpgradeLevel[(int)ShopData.eType.Score] * 0.5f);
+                    Value = (type % 10) * 100 * Mathf.Pow(10, UserData.Current.League) * (1f + UserData.Current.UpgradeLevel[UserData.UPGRADE_PLAYER] * 0.5f);
                     txtValue.text = string.Format("+${0:N0}", Value);
                     break;
                 case 2:
                     imgRoom.sprite = RoomManager.Instance.texGold[0];
                     imgIcon.sprite = RoomManager.Instance.texGold[type % 10];
                     // Type 22 at score level 0 gives 0.03, shown as +3%.
-                    Value = (type % 10 + 1) * 0.01f * (1f + UserData.Current.UpgradeLevel[(int)ShopData.eType.Score] * 0.5f);
+                    Value = (type % 10 + 1) * 0.01f * (1f + UserData.Current.UpgradeLevel[UserData.UPGRADE_PLAYER] * 0.5f);
                     txtValue.text = string.Format("+{0:N0}%", Value * 100);
                     break;
                 case 3:

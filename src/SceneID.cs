@@ -1,0 +1,4 @@
+public enum SceneID
+{
+    LOADING = 0,
+}
