@@ -108,10 +108,7 @@ public static class Commands
         var target = c is InputField ? c : c.GetType().GetField(name, BindingFlags.Public | BindingFlags.Instance)?.GetValue(c);
         switch (target)
         {
-            case InputField field:
-                field.text = text;
-                //TMP field.onEndEdit.Invoke(text);
-                break;
+            case InputField field: field.text = text; break;
             case Text label: label.text = text; break;
             case Toggle toggle: toggle.isOn = (bool)Convert(text, typeof(bool)); break;
             case Slider slider: slider.value = float.Parse(text, CultureInfo.InvariantCulture); break;

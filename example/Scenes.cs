@@ -104,9 +104,7 @@ public static class Scenes
             ranking.buttons[i].onValueChanged.AddListener(on => { if (on) ranking.OnBtnTab(k); });
         }
 
-        var chat = Fill(Add<ChatPanel>(canvas));
-        //TMP chat.inputMessage.onEndEdit.AddListener(chat.OnChatSubmit);
-        //TMP chat.inputNickname.onEndEdit.AddListener(chat.OnNicknameSubmit);
+        Fill(Add<ChatPanel>(canvas));
         var message = Go("UIMessage", canvas, typeof(CanvasGroup)).AddComponent<UIMessage>();
         message.group = message.GetComponent<CanvasGroup>();
         Fill(message);

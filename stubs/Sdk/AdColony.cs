@@ -7,6 +7,8 @@ public static class AdColony
     static bool configured;
     public static event Action<bool> OnVideoFinished;
 
+    static AdColony() => Engine.Resetting += () => OnVideoFinished = null;
+
     public static void Configure(string appVersion, string appId, params string[] zoneIds) => configured = true;
     public static bool IsVideoAvailable(string zoneId) => configured;
 

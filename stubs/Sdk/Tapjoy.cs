@@ -15,6 +15,8 @@ namespace TapjoyUnity
         public static event Action<string, int> OnEarnedCurrency { add { } remove { } }
         public static event Action<string> OnGetCurrencyBalanceResponseFailure { add { } remove { } }
 
+        static Tapjoy() => Engine.Resetting += () => { OnGetCurrencyBalanceResponse = OnSpendCurrencyResponse = null; OnSpendCurrencyResponseFailure = null; };
+
         static int Balance
         {
             get => PlayerPrefs.GetInt(BalanceKey, int.TryParse(Environment.GetEnvironmentVariable("TAPJOY_BALANCE"), out int start) ? start : 0);
@@ -44,6 +46,8 @@ namespace TapjoyUnity
         public static event Action<TJPlacement> OnRequestSuccess, OnContentReady, OnContentShow, OnContentDismiss;
         // A request here always succeeds.
         public static event Action<TJPlacement, string> OnRequestFailure { add { } remove { } }
+
+        static TJPlacement() => Engine.Resetting += () => OnRequestSuccess = OnContentReady = OnContentShow = OnContentDismiss = null;
 
         readonly string name;
         bool ready;

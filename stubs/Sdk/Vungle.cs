@@ -7,6 +7,8 @@ public static class Vungle
     static bool initialized;
     public static event Action onAdEndedEvent;
 
+    static Vungle() => Engine.Resetting += () => onAdEndedEvent = null;
+
     public static void init(string androidAppId, string iosAppId, string windowsAppId) => initialized = true;
     public static bool isAdvertAvailable() => initialized;
 

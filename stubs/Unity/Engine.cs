@@ -22,8 +22,12 @@ namespace UnityEngine
         public static bool QuitRequested { get; internal set; }
         public static List<string> Errors { get; } = new List<string>();
 
+        // Raised first by Reset, so that stand-ins drop static state (event handlers) as a process end would.
+        public static event Action Resetting;
+
         public static void Reset()
         {
+            Resetting?.Invoke();
             foreach (var g in objects.ToList()) { foreach (var c in g.components) c.destroyed = true; g.destroyed = true; }
             objects.Clear(); destroyQueue.Clear(); routines.Clear(); Dirty(); keysNext.Clear(); keysNow.Clear(); Physics.bodies.Clear();
             lock (later) later.Clear();
