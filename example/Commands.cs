@@ -75,6 +75,8 @@ public static class Commands
             object[] args;
             try { args = ps.Select(p => given.Contains(p) ? Convert(w[given.IndexOf(p)], p.ParameterType) : Event(p.ParameterType)).ToArray(); }
             catch (Exception e) when (e is FormatException || e is ArgumentException || e is OverflowException || e is InvalidCastException) { continue; }
+            var toggle = args.Length == 1 ? Wired(c, name, args[0]) : null;
+            if (toggle != null) { toggle.isOn = args[0] as bool? ?? true; return ""; }
             try
             {
                 var result = method.Invoke(c, args);
@@ -88,6 +90,15 @@ public static class Commands
         }
         throw new Fail("no " + c.GetType().Name + "." + name + " takes (" + string.Join(", ", words) + ")");
     }
+
+    // The toggle whose onValueChanged calls this handler (directly, or a tab's call with this index): a tap is a touch on it.
+    static Toggle Wired(Component c, string name, object arg) =>
+        Find(typeof(Toggle), true).Cast<Toggle>().FirstOrDefault(t => t.onValueChanged.Listeners.Any(d =>
+            ReferenceEquals(d.Target, c) && d.Method.Name == name || Holds(d.Target, c) && Holds(d.Target, arg)));
+
+    static bool Holds(object closure, object value) =>
+        closure != null && closure.GetType().IsDefined(typeof(System.Runtime.CompilerServices.CompilerGeneratedAttribute)) &&
+        closure.GetType().GetFields().Any(f => Equals(f.GetValue(closure), value) || Holds(f.GetValue(closure), value));
 
     static object Convert(string s, Type t) =>
         t == typeof(string) ? s :
@@ -108,7 +119,7 @@ public static class Commands
         var target = c is InputField ? c : c.GetType().GetField(name, BindingFlags.Public | BindingFlags.Instance)?.GetValue(c);
         switch (target)
         {
-            case InputField field: field.text = text; break;
+            case InputField field: field.text = text; field.onEndEdit.Invoke(text); break;
             case Text label: label.text = text; break;
             case Toggle toggle: toggle.isOn = (bool)Convert(text, typeof(bool)); break;
             case Slider slider: slider.value = float.Parse(text, CultureInfo.InvariantCulture); break;
@@ -126,10 +137,11 @@ public static class Commands
         {
             var value = c switch
             {
-                Text t when t.text.Length > 0 && !t.GetComponentsInParent<CanvasGroup>().Any(g => g.alpha == 0) => t.text.Replace("\n", " | "),
+                Text t when t.text.Length > 0 && !t.GetComponentsInParent<CanvasGroup>().Any(g => g.alpha == 0) => Regex.Replace(t.text, "<[^>]*>", "").Replace("\n", " | "),
                 Toggle t => t.isOn ? "[x]" : "[ ]",
                 Slider s => s.value.ToString("0.##", CultureInfo.InvariantCulture) + "/" + s.maxValue.ToString("0.##", CultureInfo.InvariantCulture),
                 Button => "[button]",
+                InputField f => "\"" + f.text + "\"",
                 _ => null,
             };
             if (value != null) sb.Append('\n').Append(Path(c)).Append(": ").Append(value).Append(c is Selectable { interactable: false } ? " (disabled)" : "");

@@ -104,7 +104,9 @@ public static class Scenes
             ranking.buttons[i].onValueChanged.AddListener(on => { if (on) ranking.OnBtnTab(k); });
         }
 
-        Fill(Add<ChatPanel>(canvas));
+        var chat = Fill(Add<ChatPanel>(canvas));
+        chat.inputMessage.onEndEdit.AddListener(chat.OnChatSubmit);
+        chat.inputNickname.onEndEdit.AddListener(chat.OnNicknameSubmit);
         var message = Go("UIMessage", canvas, typeof(CanvasGroup)).AddComponent<UIMessage>();
         message.group = message.GetComponent<CanvasGroup>();
         Fill(message);
@@ -137,8 +139,10 @@ public static class Scenes
         option.btnToggles[0].onValueChanged.AddListener(option.OnBtnBGM);
         option.btnToggles[1].onValueChanged.AddListener(option.OnBtnSound);
         option.btnToggles[2].onValueChanged.AddListener(option.OnBtnNotification);
+        foreach (var b in option.btnLogin.Concat(option.btnLogout)) b.AddComponent<Button>(); // sign in / out: [0] Google, [1] Facebook
         Fill(Popup<ProfilePopup>(canvas), "imgCar:2", "txtCarName:2", "txtCarDesc:2", "nextCar:2", "imgHand-");
-        Fill(Popup<SharePopup>(canvas), "tmPoints:2");
+        var share = Fill(Popup<SharePopup>(canvas), "tmPoints:2");
+        (share.tmPoints[0].localPosition, share.tmPoints[1].localPosition) = (new Vector3(-2.5f, 2f, 0), new Vector3(2.5f, -2f, 0)); // the shared area's corners
         var shopPopup = Popup<ShopPopup>(canvas);
         var box = shopPopup.transform.Find("Box");
         shopPopup.prefab = ShopItem(Engine.Prefab("UIShopItem"));

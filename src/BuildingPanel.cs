@@ -39,7 +39,7 @@ public class BuildingPanel : SSingleton<BuildingPanel>, IEnhancedScrollerDelegat
 
     private float income = 0f;
     private float destIncome = 0f;
-    private int currentIndex = -1;
+    private int currentIndex = 0;
 
     void Awake()
     {
@@ -54,8 +54,6 @@ public class BuildingPanel : SSingleton<BuildingPanel>, IEnhancedScrollerDelegat
         scroller.Delegate = this;
         scroller.ReloadData(false);
 
-        // The current index stays -1 until the first snap, so hand hints and left/right navigation
-        // only track the carousel after a snap.
         scroller.scrollerSnapped += (scroller, cellIndex, dataIndex) =>
         {
             Refresh(dataIndex);

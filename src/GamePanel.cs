@@ -275,27 +275,27 @@ public class GamePanel : BasePanel
     {
         UserDataManager.AddIntValueChangedHandler("key_user_pvp", (value) =>
         {
-            CheckQuest(4);
+            CheckQuest(5);
         });
         UserDataManager.AddIntValueChangedHandler("key_user_building_count", (value) =>
         {
-            CheckQuest(5);
+            CheckQuest(6);
         });
         UserDataManager.AddIntValueChangedHandler(UserData.Current.UpgradeLevel.GetKey(1), (value) =>
         {
-            CheckQuest(6);
+            CheckQuest(7);
         });
         UserDataManager.AddIntValueChangedHandler(UserData.Current.UpgradeLevel.GetKey(0), (value) =>
         {
-            CheckQuest(7);
+            CheckQuest(8);
         });
         UserDataManager.AddIntValueChangedHandler("key_share", (value) =>
         {
-            CheckQuest(8);
+            CheckQuest(9);
         });
         UserDataManager.AddIntValueChangedHandler("key_review", (value) =>
         {
-            CheckQuest(9);
+            CheckQuest(10);
         });
 
         // A change to any of the four mission counters rechecks every mission.

@@ -98,7 +98,7 @@ public class OptionPopup : BasePopup<OptionPopup>
 
 		// Turning notifications off clears the stored rolls notification id (-1) and cancels every
 		// pending local notification. Turning them on schedules nothing here.
-		if (!isOn)
+		if (isOn)
 		{
 			UserData.Current.PushIdRolls = -1;
 
@@ -184,7 +184,7 @@ public class OptionPopup : BasePopup<OptionPopup>
     {
         GooglePlayConnection.ActionPlayerConnected -= OnActionPlayerConnectedAchievement;
         
-        GooglePlayManager.Instance.ShowLeaderBoardsUI();
+        GooglePlayManager.Instance.ShowAchievementsUI();
     }
 
     public void OnBtnGoogleLogin()

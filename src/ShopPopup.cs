@@ -83,7 +83,7 @@ public class ShopPopup : BasePopup<ShopPopup>, IEnhancedScrollerDelegate
 
         // Collected once, in hierarchy order. That order decides which shop data index each slot
         // shows.
-        items = tmItems.GetComponentsInChildren<UIShopItem>();
+        items = tmItems.GetComponentsInChildren<UIShopItem>(true);
 
         // Subscribed once in Start, so grants run only after this popup has started. The ticket
         // records its start date, an expiry 30 days later, and a login count reset to 0.

@@ -36,6 +36,8 @@ public static class Play
         UserDataManager.ClearCache();
         UserController.Clear();
         UserController.onRankingChanged = null;
+        typeof(RankingPanel).GetField("current", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 1);
+        typeof(UserData).GetProperty("LastLogin").SetValue(null, UserData.LOGIN_NONE);
         foreach (var f in typeof(UserDataManager).GetFields(BindingFlags.NonPublic | BindingFlags.Static).Where(f => f.Name.StartsWith("callbacks")))
             ((IDictionary)f.GetValue(null)).Clear();
         DataManager.Shop = new ShopData();
@@ -57,6 +59,7 @@ public static class Play
         if (skipTutorial)
         {
             UserData.Current.Tutorial = DataManager.Tutorial.GetCount();
+            UserController.onRankingChanged = null; // as the game's own way back to Main (through Loading) drops the old panel's handler
             SceneManager.LoadScene(1);
             Engine.Run(2);
         }

@@ -136,9 +136,10 @@ public class GooglePlayManager : SA_Singleton<GooglePlayManager>
 {
     public GooglePlayerTemplate player { get; private set; }
 
+    // Each connection loads the player anew: handlers on an earlier player's photo never run again.
     internal GooglePlayerTemplate SignIn()
     {
-        player ??= new GooglePlayerTemplate(Setting("GOOGLE_PLAYER_ID", "g-local-player"), Setting("GOOGLE_PLAYER_NAME", "Local Player"));
+        player = new GooglePlayerTemplate(Setting("GOOGLE_PLAYER_ID", "g-local-player"), Setting("GOOGLE_PLAYER_NAME", "Local Player"));
         Debug.Log("[device] Google Play signed in: " + player.name + " (" + player.playerId + ")");
         return player;
     }

@@ -1,7 +1,9 @@
-// Stand-in for the Facebook SDK (Facebook.Unity): signs in a local account from FACEBOOK_USER_ID /
-// FACEBOOK_USER_NAME (its session kept in the device's prefs) and answers the Graph calls for it on a later frame.
+// Stand-in for the Facebook SDK (Facebook.Unity): signs in a local account from FACEBOOK_USER_ID / FACEBOOK_USER_NAME
+// (friends' ids from FACEBOOK_FRIENDS, comma-separated; the session in a file of its own beside the device's prefs)
+// and answers the Graph calls for it on a later frame.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 namespace Facebook.Unity
@@ -21,13 +23,13 @@ namespace Facebook.Unity
 
     public static class FB
     {
-        const string SessionKey = "facebook.session";
+        static string SessionFile => (Environment.GetEnvironmentVariable("UNITY_PREFS") is { Length: > 0 } p ? p : "playerprefs.json") + ".facebook";
         static string Setting(string name, string fallback) => Environment.GetEnvironmentVariable(name) is { Length: > 0 } v ? v : fallback;
         static string UserId => Setting("FACEBOOK_USER_ID", "fb-local-user");
         static string UserName => Setting("FACEBOOK_USER_NAME", "Local User");
 
         public static bool IsInitialized { get; private set; }
-        public static bool IsLoggedIn => PlayerPrefs.GetInt(SessionKey, 0) == 1;
+        public static bool IsLoggedIn => System.IO.File.Exists(SessionFile);
 
         public static void Init(Action onInitComplete) => Engine.Later(() => { IsInitialized = true; onInitComplete(); });
 
@@ -35,14 +37,14 @@ namespace Facebook.Unity
 
         public static void LogInWithReadPermissions(IEnumerable<string> permissions, Action<ILoginResult> callback) => Engine.Later(() =>
         {
-            PlayerPrefs.SetInt(SessionKey, 1);
+            System.IO.File.WriteAllText(SessionFile, UserId);
             Debug.Log("[facebook] signed in as " + UserName + " (" + string.Join(", ", permissions) + ")");
             var result = new Result();
             result.ResultDictionary["user_id"] = UserId;
             callback(result);
         });
 
-        public static void LogOut() => PlayerPrefs.DeleteKey(SessionKey);
+        public static void LogOut() => System.IO.File.Delete(SessionFile);
 
         public static void API(string query, HttpMethod method, Action<IGraphResult> callback) => Engine.Later(() =>
         {
@@ -55,7 +57,8 @@ namespace Facebook.Unity
                     result.ResultDictionary["locale"] = "en_US";
                     break;
                 case "me/friends":
-                    result.ResultDictionary["data"] = new List<object>();
+                    result.ResultDictionary["data"] = Setting("FACEBOOK_FRIENDS", "").Split(',', StringSplitOptions.RemoveEmptyEntries)
+                        .Select(id => (object)new Dictionary<string, object> { ["id"] = id }).ToList();
                     break;
                 case "me/picture":
                     result.Texture = new Texture2D(50, 50);
@@ -66,7 +69,7 @@ namespace Facebook.Unity
 
         public static class Mobile
         {
-            public static void AppInvite(Uri appLinkUrl) => Debug.Log("[facebook] app invite " + appLinkUrl);
+            public static void AppInvite(Uri appLinkUrl) => Debug.Log("[facebook] app invite " + appLinkUrl.OriginalString);
         }
     }
 

@@ -88,8 +88,9 @@ namespace UnityEngine
 
     public class AudioSource : Behaviour
     {
-        public void Play() { }
-        public void Stop() { }
+        public bool isPlaying { get; private set; }
+        public void Play() { isPlaying = true; Debug.Log("[device] audio " + name + " playing"); }
+        public void Stop() { isPlaying = false; Debug.Log("[device] audio " + name + " stopped"); }
         public void PlayOneShot(AudioClip clip) { }
     }
 

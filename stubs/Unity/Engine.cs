@@ -14,7 +14,7 @@ namespace UnityEngine
         internal static readonly List<Object> destroyQueue = new List<Object>();
         internal static readonly List<Coroutine> routines = new List<Coroutine>();
         static List<MonoBehaviour> behaviours;
-        static readonly List<(Task task, Action then)> later = new List<(Task, Action)>();
+        static readonly List<(Task task, Action then)> later = new List<(Task, Action)>(), none = new List<(Task, Action)>();
         static readonly Dictionary<int, (string name, Action build)> scenes = new Dictionary<int, (string, Action)>();
         internal static readonly HashSet<KeyCode> keysNext = new HashSet<KeyCode>(), keysNow = new HashSet<KeyCode>();
         internal static int deferred, pendingScene = -1;
@@ -35,6 +35,7 @@ namespace UnityEngine
             QuitRequested = false;
             deferred = 0; pendingScene = -1; pendingOp = null;
             Time.frameCount = 0;
+            PlayerPrefs.Flush();
             PlayerPrefs.Load();
         }
 
@@ -60,15 +61,15 @@ namespace UnityEngine
             keysNow.Clear(); keysNow.UnionWith(keysNext); keysNext.Clear();
             if (pendingScene >= 0) LoadPending();
             List<(Task task, Action then)> due;
-            lock (later) { due = later.ToList(); later.Clear(); }
+            lock (later) { due = later.Count == 0 ? none : later.ToList(); later.Clear(); }
             foreach (var (task, then) in due)
                 Guard(() => { if (task != null) try { task.Wait(TimeSpan.FromSeconds(10)); } catch (AggregateException) { } then(); });
             Physics.Simulate();
             var live = Behaviours();
             foreach (var b in live) if (!b.started && b.awoken && b.isActiveAndEnabled) { b.started = true; Lifecycle.Call(b, "Start"); }
-            foreach (var b in live) if (b.started && b.isActiveAndEnabled && !b.destroyed) Lifecycle.Call(b, "Update");
+            foreach (var (b, a) in updaters) if (b.started && b.isActiveAndEnabled && !b.destroyed) Tick(a);
             Resume(false);
-            foreach (var b in live) if (b.started && b.isActiveAndEnabled && !b.destroyed) Lifecycle.Call(b, "LateUpdate");
+            foreach (var (b, a) in lateUpdaters) if (b.started && b.isActiveAndEnabled && !b.destroyed) Tick(a);
             Resume(true);
             foreach (var o in destroyQueue.ToList()) Lifecycle.Kill(o);
             destroyQueue.Clear();
@@ -76,11 +77,25 @@ namespace UnityEngine
         }
 
         internal static void Dirty() => behaviours = null;
-        static List<MonoBehaviour> Behaviours() =>
-            behaviours ??= Roots().SelectMany(r => r.GetComponentsInChildren<MonoBehaviour>(true)).ToList();
+        // The components not yet started, and those with an Update or LateUpdate, listed again when objects change.
+        static List<(MonoBehaviour, Action)> updaters, lateUpdaters;
+        static List<MonoBehaviour> Behaviours()
+        {
+            if (behaviours != null) { behaviours.RemoveAll(b => b.started); return behaviours; }
+            var all = Roots().SelectMany(r => r.GetComponentsInChildren<MonoBehaviour>(true)).ToList();
+            updaters = Callers(all, "Update");
+            lateUpdaters = Callers(all, "LateUpdate");
+            return behaviours = all.Where(b => !b.started && new[] { "Start", "Update", "LateUpdate" }.Any(n => Lifecycle.Find(b.GetType(), n) != null)).ToList();
+        }
+
+        static List<(MonoBehaviour, Action)> Callers(List<MonoBehaviour> all, string name) =>
+            all.Select(b => (b, m: Lifecycle.Find(b.GetType(), name))).Where(x => x.m != null)
+                .Select(x => (x.b, x.m.ReturnType == typeof(void) ? (Action)x.m.CreateDelegate(typeof(Action), x.b) : () => Lifecycle.Call(x.b, name))).ToList();
+        static void Tick(Action a) { try { a(); } catch (Exception e) { Debug.LogException(e); } }
 
         static void Resume(bool endOfFrame)
         {
+            if (routines.Count == 0) return;
             foreach (var c in routines.ToArray())
                 if (!c.done && c.Ready(endOfFrame)) c.Resume();
         }

@@ -95,7 +95,10 @@ namespace UnityEngine
         public Transform transform => (Transform)components[0];
         public GameObject gameObject => this;
         public bool activeSelf => self;
-        public bool activeInHierarchy => self && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
+        public bool activeInHierarchy
+        {
+            get { for (var t = transform; t is not null; t = t.parentT) if (!t.go.self) return false; return true; }
+        }
         internal bool Live => !destroyed && !transform.root.gameObject.prefab;
         public void SetActive(bool value) { if (self == value) return; self = value; Lifecycle.Sync(this); }
 

@@ -19,7 +19,7 @@ namespace UnityEngine
         public static string identifier => "com.example.tycoon";
         public static NetworkReachability internetReachability =>
             Environment.GetEnvironmentVariable("UNITY_OFFLINE") == "1" ? NetworkReachability.NotReachable : NetworkReachability.ReachableViaLocalAreaNetwork;
-        public static void Quit() => Engine.QuitRequested = true;
+        public static void Quit() { Engine.QuitRequested = true; PlayerPrefs.Flush(); }
         public static void OpenURL(string url) => Console.Out.WriteLine("[device] open URL " + url);
     }
 
@@ -33,14 +33,28 @@ namespace UnityEngine
     public static class PlayerPrefs
     {
         static Dictionary<string, string> values;
-        static string File => Environment.GetEnvironmentVariable("UNITY_PREFS") is string p && p != "" ? p : "playerprefs.json";
+        static string file;
+        static bool dirty;
         static Dictionary<string, string> Values { get { if (values == null) Load(); return values; } }
 
-        internal static void Load() =>
-            values = System.IO.File.Exists(File) ? JsonSerializer.Deserialize<Dictionary<string, string>>(System.IO.File.ReadAllText(File)) : new Dictionary<string, string>();
-        public static void Save() => System.IO.File.WriteAllText(File, JsonSerializer.Serialize(Values, new JsonSerializerOptions { WriteIndented = true }));
+        // Reads the file that UNITY_PREFS names; what is set is written back to it by Save, at a new run (Engine.Reset),
+        // on Application.Quit and when the process ends, as Unity writes them on quit.
+        static PlayerPrefs() => AppDomain.CurrentDomain.ProcessExit += (s, e) => Flush();
+        internal static void Load()
+        {
+            file = Environment.GetEnvironmentVariable("UNITY_PREFS") is string p && p != "" ? p : "playerprefs.json";
+            values = System.IO.File.Exists(file) ? JsonSerializer.Deserialize<Dictionary<string, string>>(System.IO.File.ReadAllText(file)) : new Dictionary<string, string>();
+            dirty = false;
+        }
+        public static void Save() { dirty = true; Flush(); }
+        internal static void Flush()
+        {
+            if (!dirty || values == null) return;
+            System.IO.File.WriteAllText(file, JsonSerializer.Serialize(values, new JsonSerializerOptions { WriteIndented = true }));
+            dirty = false;
+        }
 
-        static void Set(string key, string tagged) { Values[key] = tagged; Save(); }
+        static void Set(string key, string tagged) { Values[key] = tagged; dirty = true; }
         static string Get(string key, char type) => Values.TryGetValue(key, out var v) && v.Length > 1 && v[0] == type ? v.Substring(2) : null;
 
         public static void SetInt(string key, int value) => Set(key, "i:" + value.ToString(CultureInfo.InvariantCulture));
@@ -50,8 +64,8 @@ namespace UnityEngine
         public static float GetFloat(string key, float defaultValue = 0) => Get(key, 'f') is string s ? float.Parse(s, CultureInfo.InvariantCulture) : defaultValue;
         public static string GetString(string key, string defaultValue = "") => Get(key, 's') ?? defaultValue;
         public static bool HasKey(string key) => Values.ContainsKey(key);
-        public static void DeleteKey(string key) { Values.Remove(key); Save(); }
-        public static void DeleteAll() { Values.Clear(); Save(); }
+        public static void DeleteKey(string key) { Values.Remove(key); dirty = true; }
+        public static void DeleteAll() { Values.Clear(); dirty = true; }
     }
 
     public interface ISerializationCallbackReceiver

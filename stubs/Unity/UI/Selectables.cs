@@ -85,5 +85,6 @@ namespace UnityEngine.UI
     {
         string value = "";
         public string text { get => value; set => this.value = value ?? ""; }
+        public UnityEvent<string> onEndEdit = new UnityEvent<string>();
     }
 }
