@@ -15,7 +15,13 @@ public static class Program
         {
             if (!Console.IsInputRedirected) Console.Write("> ");
             var line = Console.ReadLine();
-            if (line == null) break;
+            if (line == null)
+            {
+                // The player leaves the app: it goes to the background, as on a device.
+                Engine.Pause(true);
+                Engine.Step();
+                break;
+            }
             var output = Commands.Run(line);
             if (output.Length > 0) Console.WriteLine(output);
         }

@@ -1,28 +1,22 @@
 using System.Collections.Generic;
 
-// Builds one TData per row of a sheet and groups the rows by their type.
-public abstract class BaseDataContainer<TKey, TData> where TKey : struct where TData : BaseData<TKey>, new()
+// Builds one TData per row of a sheet, as the one-parameter container does, and groups the rows by their type.
+public abstract class BaseDataContainer<TKey, TData> : BaseDataContainer<TData> where TKey : struct where TData : BaseData<TKey>, new()
 {
-    public bool IsInitialized { get; protected set; }
-
     protected Dictionary<TKey, List<TData>> lists = new Dictionary<TKey, List<TData>>();
 
-    public virtual void Init(string docName)
+    public override void Init(string docName)
     {
         if (IsInitialized == true)
             return;
 
-        string[] keyArray = GoogleDocAPI.GetArray<string>(docName, new GDCellRange("A1", GDRanageDirection.Collumn), 0);
-        for (int i = 0; i < keyArray.Length; i++)
+        base.Init(docName);
+        foreach (TData data in list)
         {
-            TData tempData = new TData();
-            tempData.Init(docName, i);
-            if (!lists.ContainsKey(tempData.type))
-                lists.Add(tempData.type, new List<TData>());
-            lists[tempData.type].Add(tempData);
+            if (!lists.ContainsKey(data.type))
+                lists.Add(data.type, new List<TData>());
+            lists[data.type].Add(data);
         }
-
-        IsInitialized = true;
     }
 
     public virtual TData GetData(TKey key, int index)
@@ -32,7 +26,7 @@ public abstract class BaseDataContainer<TKey, TData> where TKey : struct where T
 
     public virtual int GetCount(TKey key)
     {
-        List<TData> list;
-        return lists.TryGetValue(key, out list) ? list.Count : 0;
+        List<TData> rows;
+        return lists.TryGetValue(key, out rows) ? rows.Count : 0;
     }
 }

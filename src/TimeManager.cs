@@ -17,6 +17,7 @@ public class TimeManager : SSingleton<TimeManager>
     private float syncRealtime;
     private long lastTime;
     private OnTimeHandler onTimer;
+    private OnTimeHandler onSync;
 
     public static long CurrentTime
     {
@@ -34,6 +35,12 @@ public class TimeManager : SSingleton<TimeManager>
     private void Update()
     {
         long time = CurrentTime;
+        if (onSync != null)
+        {
+            OnTimeHandler handlers = onSync;
+            onSync = null;
+            handlers(time);
+        }
         if (time != lastTime)
         {
             lastTime = time;
@@ -42,10 +49,10 @@ public class TimeManager : SSingleton<TimeManager>
         }
     }
 
-    // The clock syncs in Awake, so the handler runs at once with the synced time.
+    // The sync is reported on the next frame, as an answer from a time source would be.
     public void AfterSync(OnTimeHandler handler)
     {
-        handler(CurrentTime);
+        onSync += handler;
     }
 
     public void AddTimerHandler(OnTimeHandler handler)

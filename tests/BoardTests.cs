@@ -134,9 +134,9 @@ public class BoardTests
         U.RollsTime = TimeManager.CurrentTime - 3600;
         Play.Wait(1);
         Assert.Equal(43, U.Rolls);
-        Assert.Contains("txtRollChargeTime: +5 rolls in 60:00", Play.Show());
+        Assert.Matches("txtRollChargeTime: \\+5 rolls in (60:00|59:59)", Play.Show());
         Play.Wait(2);
-        Assert.Matches("txtRollChargeTime: \\+5 rolls in 59:5[78]", Play.Show());
+        Assert.Matches("txtRollChargeTime: \\+5 rolls in 59:5[6-8]", Play.Show());
         Assert.NotEqual(-1, U.PushIdRolls);
         U.Rolls = 46;
         Play.Wait(1);

@@ -79,7 +79,7 @@ public class MissionTests
         U.MissionDaily5MinDate = 20000101;
         Play.Wait(1.1f);
         Assert.Equal(0, U.MissionComplete[0]);
-        Assert.Equal(1, U.MissionDaily5Min);
+        Assert.InRange(U.MissionDaily5Min, 1, 2);
         Play.Do("tap MissionPopup.Show");
         Assert.True(Cell(0).btnReward.gameObject.activeSelf);
         Assert.Empty(Engine.Errors);

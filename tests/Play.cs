@@ -49,7 +49,8 @@ public static class Play
         Engine.Run(1);
     }
 
-    // Signs in as a new guest and waits for scene Main; with skipTutorial, the tutorial counts as done and Main reloads.
+    // Signs in as a new guest and waits for scene Main. With skipTutorial the player leaves the app (the tutorial, marked
+    // done as it starts, reaches the server) and starts it again, so the saved guest signs in with no tutorial.
     public static void Guest(bool skipTutorial = true)
     {
         Start();
@@ -58,10 +59,11 @@ public static class Play
         Assert.NotNull(GamePanel.Instance);
         if (skipTutorial)
         {
-            UserData.Current.Tutorial = DataManager.Tutorial.GetCount();
-            UserController.onRankingChanged = null; // as the game's own way back to Main (through Loading) drops the old panel's handler
-            SceneManager.LoadScene(1);
-            Engine.Run(2);
+            Engine.Pause(true);
+            Engine.Step();
+            Start(keepPrefs: true);
+            Engine.Run(3);
+            Assert.False(TutorialPopup.Instance.IsTutorial);
         }
         Assert.Empty(Engine.Errors);
     }

@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Threading.Tasks;
 using UnityEngine.SceneManagement;
 
@@ -47,6 +48,14 @@ namespace UnityEngine
         public static IEnumerable<GameObject> Roots() => objects.Where(g => g.transform.parent == null && !g.prefab && !g.destroyed).ToList();
 
         public static void PressKey(KeyCode key) => keysNext.Add(key);
+
+        // The app goes to the background (or comes back): OnApplicationPause(paused) on every active script.
+        public static void Pause(bool paused)
+        {
+            foreach (var b in Roots().SelectMany(r => r.GetComponentsInChildren<MonoBehaviour>()).ToList())
+                Guard(() => b.GetType().GetMethod("OnApplicationPause", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, new[] { typeof(bool) })
+                    ?.Invoke(b, new object[] { paused }));
+        }
 
         public static void Later(Action action) { lock (later) later.Add((null, action)); }
         public static void After(Task task, Action then) { lock (later) later.Add((task, then)); }
