@@ -7,7 +7,6 @@ using UnityEngine;
 public abstract class SA_Singleton<T> : MonoBehaviour where T : MonoBehaviour
 {
     static T made;
-    public static T instance => Instance;
     public static T Instance
     {
         get
@@ -62,7 +61,6 @@ public class AndroidInAppPurchaseManager : SA_Singleton<AndroidInAppPurchaseMana
     public static event Action<BillingResult> ActionProductPurchased { add => Instance.purchased += value; remove => Instance.purchased -= value; }
     public static event Action<BillingResult> ActionProductConsumed { add => Instance.consumed += value; remove => Instance.consumed -= value; }
     public readonly AndroidInventory inventory = new AndroidInventory();
-    public AndroidInventory Inventory => inventory;
 
     public void LoadStore() => Engine.Later(() => setup?.Invoke(new BillingResult(BillingResult.OK, "Billing service connected")));
     public void RetrieveProducDetails() => Engine.Later(() => retrieved?.Invoke(new BillingResult(BillingResult.OK, "Inventory loaded")));
