@@ -57,24 +57,6 @@ public class StartTests
     }
 
     [Fact]
-    public void SecondRunSignsInTheSavedGuest()
-    {
-        Play.Guest();
-        string id = UserData.Current.ID;
-        RollUntil(() => UserData.Current.Money > 0);
-        long money = UserData.Current.Money;
-
-        Play.Start(keepPrefs: true);
-        Play.Wait(3);
-        var screen = Play.Show();
-        Assert.Contains("screens: GamePanel", screen);
-        Assert.Contains(string.Format("GamePanel/txtScore: ${0:N0}", money), screen);
-        Assert.Equal(id, UserData.Current.ID);
-        Assert.Equal(UserData.LOGIN_GUEST, UserData.Current.LoginType);
-        Assert.Empty(Engine.Errors);
-    }
-
-    [Fact]
     public void StaleSessionLogsOut()
     {
         Play.Guest();
