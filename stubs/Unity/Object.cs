@@ -25,7 +25,6 @@ namespace UnityEngine
         public static T Instantiate<T>(T original) where T : Object => Cloner.Clone(original, null);
         public static T Instantiate<T>(T original, Transform parent) where T : Object => Cloner.Clone(original, parent);
         public static void Destroy(Object obj) { if (obj) Engine.destroyQueue.Add(obj); }
-        public static void DestroyImmediate(Object obj) => Lifecycle.Kill(obj);
         public static void DontDestroyOnLoad(Object target)
         {
             var g = target as GameObject ?? (target as Component)?.gameObject;

@@ -162,7 +162,6 @@ namespace UnityEngine
             if (string.IsNullOrEmpty(json)) return null;
             return Read(Parse(json), type, null);
         }
-        public static void FromJsonOverwrite(string json, object objectToOverwrite) => Read(Parse(json), objectToOverwrite.GetType(), objectToOverwrite);
 
         static JsonElement Parse(string json)
         {

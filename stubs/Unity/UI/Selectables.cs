@@ -10,10 +10,7 @@ namespace UnityEngine.UI
         public bool interactable { get; set; } = true;
     }
 
-    public class Button : Selectable
-    {
-        public UnityEvent onClick { get; set; } = new UnityEvent();
-    }
+    public class Button : Selectable { }
 
     public class Toggle : Selectable
     {
@@ -59,7 +56,6 @@ namespace UnityEngine.UI
     {
         float min, max = 1f, current;
         public UnityEvent<float> onValueChanged { get; set; } = new UnityEvent<float>();
-        public float minValue { get => min; set { min = value; this.value = current; } }
         public float maxValue { get => max; set { max = value; this.value = current; } }
 
         public float value
