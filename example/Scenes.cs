@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -29,11 +28,14 @@ public static class Scenes
 
     static void BuildMain()
     {
-        string[][] shop = Sheet("Shop"), building = Sheet("Building");
-        var types = new[] { ShopData.eType.Rolls, ShopData.eType.Gems, ShopData.eType.Top }.Select(t => shop.Count(r => r[1] == t.ToString())).ToArray();
+        // Read through the game's own sheet reader (row 0 the header; Shop's type in column 1, Building's icon in
+        // column 6, floor count in 7 and floor sprites from 8).
+        int[] shop = Rows("Shop"), building = Rows("Building");
+        var types = new[] { ShopData.eType.Rolls, ShopData.eType.Gems, ShopData.eType.Top }
+            .Select(t => shop.Count(r => GoogleDocAPI.GetValue<string>("Shop", r, 1) == t.ToString())).ToArray();
         var sprites = Fill(Add<SpriteManager>(null), "ListLine:2", "ShopRolls:" + types[0], "ShopGems:" + types[1], "ShopTop:" + types[2], "RankingBar:3");
         sprites.Atlas = new[] { "Atlas/flags" };
-        sprites.Sprites = building.SelectMany(r => r.Skip(6).Take(1).Concat(r.Skip(8).Take(int.Parse(r[7]))))
+        sprites.Sprites = building.SelectMany(r => Enumerable.Range(8, Floors(r)).Prepend(6).Select(c => GoogleDocAPI.GetValue<string>("Building", r, c)))
             .Concat(new[] { "but_pull", "but_stay" }).Distinct().Select(k => new SpriteManager.SpriteData(k, Sprite.Blank(k))).ToArray();
         Fill(Add<DataManager>(null));
         Fill(Add<TimeManager>(null));
@@ -80,7 +82,7 @@ public static class Scenes
         var cell = buildings.prefab = Engine.Prefab("UIBuildingItem").AddComponent<UIBuildingItem>();
         cell.imgLock = Add<Image>(cell.transform, "imgLock");
         cell.txtPrice = Add<Text>(cell.imgLock.transform, "txtPrice");
-        Fill(cell, "imgFloors:" + building.Max(r => int.Parse(r[7])));
+        Fill(cell, "imgFloors:" + building.Max(Floors));
         Fill(buildings, "imgHand:2-");
 
         var pvp = Add<PVPPanel>(canvas);
@@ -221,8 +223,9 @@ public static class Scenes
         return type.Assembly == typeof(GamePanel).Assembly ? Fill(c) : c;
     }
 
-    // Data rows of a sheet (the header left out), read where the game reads them.
-    static string[][] Sheet(string name) =>
-        File.ReadAllLines(Path.Combine(AppContext.BaseDirectory, "Resources", name + ".tsv")).Skip(1)
-            .Select(l => l.Split('\t')).Where(r => r[0].Length > 0).ToArray();
+    // The sheet's data rows, as the game's data containers count them.
+    static int[] Rows(string doc) =>
+        Enumerable.Range(1, GoogleDocAPI.GetArray<string>(doc, new GDCellRange("A1", GDRanageDirection.Collumn), 0).Length).ToArray();
+
+    static int Floors(int row) => GoogleDocAPI.GetValue<int>("Building", row, 7);
 }

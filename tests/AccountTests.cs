@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -17,14 +16,7 @@ public class AccountTests
     }
 
     // What the device logged while these lines ran.
-    static string Log(params string[] lines)
-    {
-        var (was, log) = (Console.Out, new StringWriter());
-        Console.SetOut(log);
-        try { foreach (var l in lines) Play.Do(l); }
-        finally { Console.SetOut(was); }
-        return log.ToString();
-    }
+    static string Log(params string[] lines) => Play.Logged(() => { foreach (var l in lines) Play.Do(l); });
 
     static void SignIn(int button)
     {

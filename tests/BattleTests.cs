@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -42,15 +41,6 @@ public class BattleTests
         Player.Instance.Move(rooms, Enumerable.Range(1, 24).First(i => rooms[(Player.Instance.Position + i) % 24].Type / 10 == 5));
     }
 
-    static string Log(Action run)
-    {
-        var old = Console.Out;
-        var log = new StringWriter();
-        Console.SetOut(log);
-        try { run(); } finally { Console.SetOut(old); }
-        return log.ToString();
-    }
-
     [Fact]
     public void BattleOpensAndCountsUpTheStake()
     {
@@ -80,7 +70,7 @@ public class BattleTests
         long score = Battle(10000, 1f, auto: true);
         Play.Wait(1.1f);
         int rolls = User.Rolls;
-        var log = Log(() =>
+        var log = Play.Logged(() =>
         {
             Play.Do("tap PVPPanel.OnBtnSelect 0");
             Assert.Contains("PVPPanel/txtResult: You won $" + ((score + 9) / 10).ToString("N0") + "!", Play.Show());
@@ -100,7 +90,7 @@ public class BattleTests
     {
         Battle(10000, 0f);
         Play.Wait(1.1f);
-        var log = Log(() => { Play.Do("tap PVPPanel.OnBtnSelect 1"); Play.Wait(3.1f); });
+        var log = Play.Logged(() => { Play.Do("tap PVPPanel.OnBtnSelect 1"); Play.Wait(3.1f); });
         Assert.Equal((9000L, 0, 1), (Game.Score, User.PVPWin, User.PVPTotal));
         Assert.DoesNotContain("interstitial", log);
         Assert.False(Pvp.Visible || PVPAdPopup.Instance.Visible);
@@ -245,7 +235,7 @@ public class BattleTests
         {
             int rolls = User.Rolls;
             Play.Do("tap AdPopup.Show Rolls");
-            var log = Log(() => { Play.Do("tap AdPopup.OnBtnOK"); Play.Wait(0.5f); });
+            var log = Play.Logged(() => { Play.Do("tap AdPopup.OnBtnOK"); Play.Wait(0.5f); });
             Assert.Contains("[ads] " + names[(first + i) % 3] + " video", log);
             Assert.InRange(User.Rolls - rolls, 1, 5);
             Assert.Equal(ads + i, AppData.AdsCount);
@@ -258,14 +248,14 @@ public class BattleTests
     public void BannerAtStartAndPopupBannerWithTheExitPrompt()
     {
         Play.Guest();
-        var log = Log(() => { UnityEngine.SceneManagement.SceneManager.LoadScene(1); Play.Wait(2); });
+        var log = Play.Logged(() => { UnityEngine.SceneManagement.SceneManager.LoadScene(1); Play.Wait(2); });
         Assert.Equal(!Game.btnPromotion.activeSelf, log.Contains("banner 320x50 shown"));
-        log = Log(() => Play.Do("tap GamePanel.OnBtnPause"));
+        log = Play.Logged(() => Play.Do("tap GamePanel.OnBtnPause"));
         Assert.True(ExitPopup.Instance.Visible);
         Assert.Contains("banner 300x250 shown", log);
-        log = Log(() => Play.Do("tap ExitPopup.OnBtnCancel"));
+        log = Play.Logged(() => Play.Do("tap ExitPopup.OnBtnCancel"));
         Assert.Contains("banner 300x250 hidden", log);
-        log = Log(() => { Play.Do("key Escape"); Play.Do("key Escape"); });
+        log = Play.Logged(() => { Play.Do("key Escape"); Play.Do("key Escape"); });
         Assert.Matches("300x250 shown[^\n]*\n[^\n]*300x250 hidden", log);
         Assert.False(ExitPopup.Instance.Visible);
         Assert.Empty(Engine.Errors);

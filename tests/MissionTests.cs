@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -10,16 +9,6 @@ public class MissionTests
     static UserData U => UserData.Current;
     static bool Dot => GamePanel.Instance.imgMisstionNoti.activeSelf;
     static UIMissionItem Cell(int i) => MissionPopup.Instance.GetComponentsInChildren<UIMissionItem>()[i];
-
-    // What the device logs (share sheet, dialogs) while the action runs.
-    static string Device(Action action)
-    {
-        var was = Console.Out;
-        var log = new StringWriter();
-        Console.SetOut(log);
-        try { action(); } finally { Console.SetOut(was); }
-        return log.ToString();
-    }
 
     [Fact]
     public void MissionsListAndClaimMovesToTheNextTier()
@@ -190,7 +179,7 @@ public class MissionTests
         Play.Wait(1);
         var shot = (Texture2D)typeof(SharePopup).GetField("shot", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(SharePopup.Instance);
         Assert.True(shot.width > 0 && shot.height > 0);
-        var log = Device(() => Play.Do("tap SharePopup.OnBtnOK"));
+        var log = Play.Logged(() => Play.Do("tap SharePopup.OnBtnOK"));
         Assert.Contains("share sheet: Dice Tycoon | [Dice Tycoon] / Roll the dice", log);
         Assert.Contains(AppData.MarketURL + " | picture " + shot.width + "x" + shot.height, log);
         Assert.Equal(1, U.Share);
@@ -246,7 +235,7 @@ public class MissionTests
         Item(3); Assert.Equal(50, U.Rolls);
         Item(8); Assert.Equal(10, U.Gem);
         Item(9); Assert.Equal(0, U.Gem);
-        Assert.Contains("message dialog: UserData Serialize: {", Device(() => Item(5)));
+        Assert.Contains("message dialog: UserData Serialize: {", Play.Logged(() => Item(5)));
         Item(4); Assert.False(InvitePopup.Instance.Visible);
         Item(6); Assert.True(AdPopup.Instance.Visible);
         Item(7); Assert.True(PVPAdPopup.Instance.Visible);

@@ -59,13 +59,29 @@ public static class Play
         Assert.NotNull(GamePanel.Instance);
         if (skipTutorial)
         {
-            Engine.Pause(true);
-            Engine.Step();
-            Start(keepPrefs: true);
-            Engine.Run(3);
+            Restart();
             Assert.False(TutorialPopup.Instance.IsTutorial);
         }
         Assert.Empty(Engine.Errors);
+    }
+
+    // The player leaves the app (it goes to the background and saves to the server) and starts it again.
+    public static void Restart()
+    {
+        Engine.Pause(true);
+        Engine.Step();
+        Start(keepPrefs: true);
+        Engine.Run(3);
+    }
+
+    // What the device logged (share sheet, store, ads, notifications) while the action ran.
+    public static string Logged(Action action)
+    {
+        var (was, log) = (Console.Out, new StringWriter());
+        Console.SetOut(log);
+        try { action(); }
+        finally { Console.SetOut(was); }
+        return log.ToString();
     }
 
     public static string Do(string line) => Commands.Run(line);

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -24,16 +23,7 @@ public class ShopTests : IDisposable
     {
         Environment.SetEnvironmentVariable("TAPJOY_BALANCE", tapjoyBalance);
         Play.Guest();
-        Restart();
-    }
-
-    // The app goes to the background (saving to the server) and starts again.
-    static void Restart()
-    {
-        Engine.Pause(true);
-        Play.Wait(0.5f);
-        Play.Start(keepPrefs: true);
-        Play.Wait(3);
+        Play.Restart();
     }
 
     static string Shop(int tab, int gems = 0)
@@ -46,14 +36,7 @@ public class ShopTests : IDisposable
 
     static string Icon(int row) => ShopPopup.Instance.tmItems.GetComponentsInChildren<UIShopItem>()[row].imgIcon.sprite.name;
 
-    static string Logged(string line)
-    {
-        var before = Console.Out;
-        var log = new StringWriter();
-        Console.SetOut(log);
-        try { Play.Do(line); Play.Wait(1); } finally { Console.SetOut(before); }
-        return log.ToString();
-    }
+    static string Logged(string line) => Play.Logged(() => { Play.Do(line); Play.Wait(1); });
 
     static string Spin()
     {
@@ -172,13 +155,13 @@ public class ShopTests : IDisposable
         long now = TimeManager.CurrentTime;
         // The next start on the following day (as if bought yesterday), again that day, and once expired.
         (UserData.Current.Ticket30DaysLogin, UserData.Current.BoughtTicket30DaysExpire) = (TimeManager.AddDate(now, true, -1), TimeManager.AddDate(now, true, 29));
-        Restart();
+        Play.Restart();
         Assert.Equal(20, UserData.Current.Gem);
         Assert.Contains("GamePanel/txt30Days: D -28", Play.Show());
-        Restart();
+        Play.Restart();
         Assert.Equal(20, UserData.Current.Gem);
         (UserData.Current.Ticket30DaysLogin, UserData.Current.BoughtTicket30DaysExpire) = (TimeManager.AddDate(now, true, -1), TimeManager.GetDate(now, true));
-        Restart();
+        Play.Restart();
         Assert.Equal(20, UserData.Current.Gem);
         Assert.Contains("GamePanel/txt30Days: EVENT", Play.Show());
         Assert.True(GamePanel.Instance.btn30Days.interactable);
@@ -233,14 +216,14 @@ public class ShopTests : IDisposable
         Assert.Equal(10000 - 10 - 20 - 40, UserData.Current.Gem);
         Assert.Contains("item3/txtPrice: 80", Play.Show());
         UserData.Current.PVPRate = 0.85f;
-        Restart();
+        Play.Restart();
         Assert.Contains("item3/txtPrice: 1,280", Shop(2, 10000));
         Play.Do("tap UIShopItem#6.OnBtnBuy");
         Assert.Equal(10000 - 1280, UserData.Current.Gem);
         Assert.Equal(0.9f, UserData.Current.PVPRate, 3);
         Assert.Contains("item3/txtDesc: Battle win rate 90 % (max)", Play.Show());
         Assert.DoesNotContain("item3/btnBuy", Play.Show());
-        Restart();
+        Play.Restart();
         Assert.DoesNotContain("item3/btnBuy", Shop(2, 10000));
         Assert.Empty(Engine.Errors);
     }

@@ -76,9 +76,9 @@ namespace UnityEngine
             Physics.Simulate();
             var live = Behaviours();
             foreach (var b in live) if (!b.started && b.awoken && b.isActiveAndEnabled) { b.started = true; Lifecycle.Call(b, "Start"); }
-            foreach (var (b, a) in updaters) if (b.started && b.isActiveAndEnabled && !b.destroyed) Tick(a);
+            foreach (var (b, a) in updaters) if (b.started && b.isActiveAndEnabled && !b.destroyed) Guard(a);
             Resume(false);
-            foreach (var (b, a) in lateUpdaters) if (b.started && b.isActiveAndEnabled && !b.destroyed) Tick(a);
+            foreach (var (b, a) in lateUpdaters) if (b.started && b.isActiveAndEnabled && !b.destroyed) Guard(a);
             Resume(true);
             foreach (var o in destroyQueue.ToList()) Lifecycle.Kill(o);
             destroyQueue.Clear();
@@ -100,7 +100,6 @@ namespace UnityEngine
         static List<(MonoBehaviour, Action)> Callers(List<MonoBehaviour> all, string name) =>
             all.Select(b => (b, m: Lifecycle.Find(b.GetType(), name))).Where(x => x.m != null)
                 .Select(x => (x.b, x.m.ReturnType == typeof(void) ? (Action)x.m.CreateDelegate(typeof(Action), x.b) : () => Lifecycle.Call(x.b, name))).ToList();
-        static void Tick(Action a) { try { a(); } catch (Exception e) { Debug.LogException(e); } }
 
         static void Resume(bool endOfFrame)
         {

@@ -116,8 +116,7 @@ namespace UnityEngine
         static readonly CultureInfo inv = CultureInfo.InvariantCulture;
         static readonly JsonSerializerOptions text = new JsonSerializerOptions { Encoder = System.Text.Encodings.Web.JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
 
-        public static string ToJson(object obj) => ToJson(obj, false);
-        public static string ToJson(object obj, bool prettyPrint)
+        public static string ToJson(object obj)
         {
             if (obj == null) return "";
             var sb = new StringBuilder();
