@@ -1,3 +1,4 @@
+// Stand-in for the picture download, which can't be had here.
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,5 +1,5 @@
-// The chat connection, kept on this device: a message sent comes back to the chat panel under the
-// player's chat name.
+// Stand-in for the chat service, which can't be had here: a message sent comes back to the same chat
+// panel under the player's chat name.
 public class SimpleChatListener
 {
     public static readonly SimpleChatListener Instance = new SimpleChatListener();

@@ -90,7 +90,7 @@ public class UserData
 
     /// <summary>
     /// Serialize packs only keys registered here. ID, session, name, login type, locale, money,
-    /// gem, ranking, music and the daily push id are left out; SetData fills several of those from
+    /// gem, ranking and the daily push id are left out; SetData fills several of those from
     /// pUser fields instead.
     /// </summary>
     private List<string> keys = new List<string>();
@@ -151,6 +151,7 @@ public class UserData
         keys.Add(KEY_SHARE);
         keys.Add(KEY_REVIEW);
         keys.Add(KEY_PUSH_MESSAGE);
+        keys.Add(KEY_MUSIC);
         for (int i = 0; i < TUTORIAL_COUNT; i++) keys.Add(Tutorials.GetKey(i));
         keys.Add(KEY_MISSION_DAILY_5MIN_DATE);
         keys.Add(KEY_MISSION_DAILY_5MIN);
@@ -431,6 +432,7 @@ public class UserData
         while (e.MoveNext())
         {
             SecurityPlayerPrefs.SetRawValue(e.Current.Key, (string)e.Current.Value);
+            UserDataManager.Invalidate(e.Current.Key);
         }
     }
 

@@ -77,12 +77,14 @@ public class AccountTests
             SignIn(0);
             var u = UserData.Current;
             (u.Rolls, u.BuildingFloor[2], u.BuildingLevel[2], u.Mission[1], u.MissionComplete[1], u.UpgradeLevel[0], u.Tutorials[4]) = (37, 3, 2, 5, 1, 4, true);
+            GamePanel.Instance.Score = 1010100;
+            Play.Wait(1);
             GamePanel.Instance.Score = 4321;
             Play.Wait(1);
 
             SignIn(0);
             u = UserData.Current;
-            Assert.Equal((37, 3, 2, 5, 1, 4, true, 4321L), (u.Rolls, u.BuildingFloor[2], u.BuildingLevel[2], u.Mission[1], u.MissionComplete[1], u.UpgradeLevel[0], u.Tutorials[4], u.Money));
+            Assert.Equal((37, 3, 2, 5, 1, 4, true, 4321L, 1010100L), (u.Rolls, u.BuildingFloor[2], u.BuildingLevel[2], u.Mission[1], u.MissionComplete[1], u.UpgradeLevel[0], u.Tutorials[4], u.Money, u.HighScore));
             var screen = Play.Show();
             Assert.Contains("GamePanel/txtRolls: 37/50", screen);
             Assert.Contains("GamePanel/txtScore: $4,321", screen);
@@ -163,6 +165,9 @@ public class AccountTests
         Assert.Contains("Google Play signed in", log);
         Assert.Contains("score 500 submitted", log);
         Assert.Contains("leaderboards shown", log);
+        Play.Do("tap OptionPopup.OnBtnBGM 1");
+        Play.Restart();
+        Assert.False(UserData.Current.Music);
         Assert.Empty(Engine.Errors);
     }
 
@@ -256,6 +261,8 @@ public class AccountTests
         Assert.Contains(GoogleDocsLocalization.Instance.Format("get_gems", 10), Coupon("GEMS10"));
         Assert.Contains(GoogleDocsLocalization.Instance.Format("get_rolls", 20), Coupon("ROLLS20"));
         Assert.Equal((10, 70), (UserData.Current.Gem, UserData.Current.Rolls));
+        Assert.Contains(invalid, Coupon("GEMS10"));
+        Assert.Equal(10, UserData.Current.Gem);
         Assert.Empty(Engine.Errors);
     }
 

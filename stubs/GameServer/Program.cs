@@ -40,6 +40,7 @@ public static class Server
         if (b.Configuration["urls"] == null) b.WebHost.UseUrls("http://127.0.0.1:5080");
         var app = b.Build();
         var users = new List<User>();
+        var redeemed = new HashSet<(string, string)>();
         var coupons = JsonSerializer.Deserialize<Dictionary<string, Coupon>>(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "coupons.json")), Opts);
 
         void On(string path, Func<Req, object> answer) => app.MapPost(path, async c =>
@@ -93,7 +94,7 @@ public static class Server
         On("/user/coupon", q =>
         {
             var c = coupons.GetValueOrDefault(q.Code ?? "");
-            return new { Valid = true, q.User, q.Code, Message = "", Result = c != null, Gem = c?.Gem ?? 0, Roll = c?.Roll ?? 0, InAppPurchaseItem = "" };
+            return new { Valid = true, q.User, q.Code, Message = "", Result = c != null && redeemed.Add((q.User.UserID, q.Code)), Gem = c?.Gem ?? 0, Roll = c?.Roll ?? 0, InAppPurchaseItem = "" };
         });
         On("/iap/google", q => new { Valid = true, q.Package, q.PurchaseToken, q.SubscriptionID, Result = 0, ConsumptionState = 0, PurchaseTimeMillis = 0L });
         return app;
