@@ -142,9 +142,9 @@ public class GamePanel : BasePanel
             AdMob.Instance.ShowBanner();
         }
 
-        barRolls.maxValue = UserData.Current.RollsMax;
         UserDataManager.AddIntValueChangedHandler("key_user_rolls", (value) =>
         {
+            this.barRolls.maxValue = UserData.Current.RollsMax;
             this.txtRolls.text = string.Format("{0}/{1}", Mathf.Min(value, UserData.Current.RollsMax), UserData.Current.RollsMax);
             this.barRolls.value = value;
 

@@ -160,7 +160,6 @@ public class ItemUpgradePopup : BasePopup<ItemUpgradePopup>
 			// 600 seconds is 10 minutes, matching the interval preview in Show.
 			UserData.Current.RollsInterval -= 60 * 10;
 			UserData.Current.RollsMax += Price;
-			GamePanel.Instance.barRolls.maxValue = UserData.Current.RollsMax;
 			UserData.Current.Rolls = UserData.Current.Rolls;
 
 			UIDice.Instance.ChangeDice();

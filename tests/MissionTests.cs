@@ -107,7 +107,9 @@ public class MissionTests
         Assert.Equal(20, U.Gem);
         Assert.Equal(1, U.UpgradeLevel[1]);
         Assert.Equal(3000, U.RollsInterval);
-        Assert.Contains($"GamePanel/txtRolls: {U.Rolls}/60", Play.Show());
+        screen = Play.Show();
+        Assert.Contains($"GamePanel/barRolls: {U.Rolls}/60", screen);
+        Assert.Contains($"GamePanel/txtRolls: {U.Rolls}/60", screen);
         Assert.Equal("matDice1", UIDice.Instance.renderer.material.name);
         Assert.Same(GamePanel.Instance.texDice[1], GamePanel.Instance.imgDice.sprite);
         Assert.True(Dot);
