@@ -73,8 +73,8 @@ public static class Scenes
         var dice = Add<UIDice>(canvas);
         var die = Go("Dice", dice.transform, typeof(Rigidbody), typeof(MeshRenderer));
         (dice.tmDice, dice.bodyDice, dice.renderer) = (die.transform, die.GetComponent<Rigidbody>(), die.GetComponent<Renderer>());
-        for (int i = 1; i <= 6; i++) Go(i.ToString(), die.transform, typeof(BoxCollider));
-        (dice.dicePosition, dice.posPower, dice.anglePower) = (new Vector3(2f, -3f, -5f), new[] { new Vector2(-100, 0), new Vector2(0, 100), new Vector2(100, 0) }, new[] { 45f, -45f });
+        for (int i = 1; i <= 6; i++) Go(i.ToString(), die.transform, typeof(BoxCollider)).layer = LayerMask.NameToLayer("Dice");
+        (dice.dicePosition, dice.posPower, dice.anglePower) = (new Vector3(2f, -3f, 0f), new[] { new Vector2(-100, 0), new Vector2(0, 100), new Vector2(100, 0) }, new[] { 45f, -45f });
         Fill(dice, "matDice:10");
         Fill(Add<Player>(canvas), "texPlayer:10").gameObject.AddComponent<VFXSorter>();
 

@@ -102,12 +102,13 @@ public class DailyPopup : BasePopup<DailyPopup>, IEnhancedScrollerDelegate
             delegate (long time)
             {
                 // Runs on every timer tick. Once the interval has passed, the free spin is ready
-                // and the lever is enabled.
+                // and the lever is enabled, unless a spin is running.
                 if (time >= UserData.Current.DailyTime + INTERVAL)
                 {
                     txtTimer.text = "NOW";
 
-                    btnLever.interactable = true;
+                    if (state == eState.Idle)
+                        btnLever.interactable = true;
 
                     imgNew.SetActive(true);
                 }

@@ -77,7 +77,7 @@ public class PVPAdPopup : BasePopup<PVPAdPopup>
 			// The ad gives half, truncated to a whole number, so 1001 recovers 500.
 			GamePanel.Instance.Score += (long)(money * 0.5f);
 
-			UIMessage.Instance.Show(string.Empty, GoogleDocsLocalization.Instance.Format("message_recover_money", money * 0.5f));
+			UIMessage.Instance.Show(string.Empty, GoogleDocsLocalization.Instance.Format("message_recover_money", (long)(money * 0.5f)));
 
 			OnBtnCancel();
 			

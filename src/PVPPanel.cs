@@ -182,7 +182,7 @@ public class PVPPanel : SSingleton<PVPPanel>, IEnhancedScrollerDelegate
             SSingleton<SoundManager>.Instance.Play("coin");
             SSingleton<SoundManager>.Instance.Play("pvp_win");
 
-            StartCoroutine(AnimAds(true));
+            GamePanel.Instance.StartCoroutine(AnimAds(true));
         }
         else {
             GamePanel.Instance.Score -= reward;
@@ -193,7 +193,7 @@ public class PVPPanel : SSingleton<PVPPanel>, IEnhancedScrollerDelegate
             // all-in.
             if (GamePanel.Instance.Score == 0 || allin)
             {
-                StartCoroutine(AnimAds(false));
+                GamePanel.Instance.StartCoroutine(AnimAds(false));
             }
                 
         }
@@ -317,7 +317,7 @@ public class PVPPanel : SSingleton<PVPPanel>, IEnhancedScrollerDelegate
             SSingleton<SoundManager>.Instance.Play("coin");
             SSingleton<SoundManager>.Instance.Play("pvp_win");
 
-            StartCoroutine(AnimAds(true));
+            GamePanel.Instance.StartCoroutine(AnimAds(true));
 			Tapjoy.TrackEvent("PVP", "Win", 1);
         }
         else
@@ -331,7 +331,7 @@ public class PVPPanel : SSingleton<PVPPanel>, IEnhancedScrollerDelegate
 
 			if (GamePanel.Instance.Score == 0 || allin)
             {
-                StartCoroutine(AnimAds(false));
+                GamePanel.Instance.StartCoroutine(AnimAds(false));
             }
 
 			Tapjoy.TrackEvent("PVP", "Lose", 1);

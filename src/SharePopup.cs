@@ -61,6 +61,7 @@ public class SharePopup : BasePopup<SharePopup>
 		
 		// OK shares whatever shot holds, so it is null again after close or before a capture
 		// completes.
+		Destroy(shot);
 		shot = null;
 	}
 

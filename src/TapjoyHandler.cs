@@ -50,6 +50,7 @@ public class TapjoyHandler : SSingleton<TapjoyHandler>
         }
         else
         {
+            TJPlacement.OnContentReady -= HandlePlacementContentReady;
             TJPlacement.OnContentReady += HandlePlacementContentReady;
             placement.RequestContent();
         }

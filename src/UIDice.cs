@@ -119,7 +119,7 @@ public class UIDice : MonoBehaviour
                     // must be named with an integer face number, or int.Parse throws.
                     pos.z = -10f;
 
-                    if (Physics.Raycast(pos, tmDice.position - pos, out hit, LayerMask.NameToLayer("Dice")) && onDice != null)
+                    if (Physics.Raycast(pos, tmDice.position - pos, out hit, Mathf.Infinity, 1 << LayerMask.NameToLayer("Dice")) && onDice != null)
                     {
                         int dice = int.Parse(hit.collider.name);
                         // The face is padded to two digits, so face 3 plays "voice_dice_03".
@@ -175,7 +175,7 @@ public class UIDice : MonoBehaviour
         tmDice.localPosition = dicePosition;
         // Full power adds (-2, 2, 0), so a bar value of 1 gives (-12, 16, 10).
         bodyDice.velocity = DiceInitialVelocity + DiceAddVelocity * barPower.value;
-        bodyDice.angularVelocity = new Vector3(Random.Range(-180f, -180f), Random.Range(-180f, -180f), Random.Range(-180f, -180f));
+        bodyDice.angularVelocity = new Vector3(Random.Range(-180f, 180f), Random.Range(-180f, 180f), Random.Range(-180f, 180f));
         State = eDiceState.Roll;
 
         SoundManager.Instance.Play("dice_roll_up");
@@ -193,7 +193,7 @@ public class UIDice : MonoBehaviour
     {
         tmDice.localPosition = dicePosition;
         bodyDice.velocity = DiceInitialVelocity + DiceAddVelocity * Random.value;
-        bodyDice.angularVelocity = new Vector3(Random.Range(-180f, -180f), Random.Range(-180f, -180f), Random.Range(-180f, -180f));
+        bodyDice.angularVelocity = new Vector3(Random.Range(-180f, 180f), Random.Range(-180f, 180f), Random.Range(-180f, 180f));
         State = eDiceState.Roll;
     }
 

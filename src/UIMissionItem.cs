@@ -96,6 +96,8 @@ public class UIMissionItem : EnhancedScrollerCellView
 		{
 			int goal = this.data.goals[clearCount];
 
+			this.btnReward.gameObject.SetActive(true);
+
 			if (this.data.index == 0)
 			{
 				// The timed mission's goal is in seconds, shown as minutes in the title, e.g. a
@@ -141,6 +143,8 @@ public class UIMissionItem : EnhancedScrollerCellView
 			{
 				this.btnReward.interactable = this.clear;
 				this.txtReward.text = this.data.rewards[clearCount].ToString();
+				this.txtReward.rectTransform.offsetMin = new Vector2(50, this.txtReward.rectTransform.offsetMin.y);
+				this.imgIcon.gameObject.SetActive(true);
 			}
 		}
 		else

@@ -50,7 +50,8 @@ public class UIRankingItem : EnhancedScrollerCellView
 			imgPicture.sprite = SSingleton<SpriteManager>.Instance.GuestPicture;
 			this.ranking.LoadProfile(delegate(pRanking r)
 			{
-				imgPicture.sprite = ranking.Picture;
+				if (r == this.ranking)
+					imgPicture.sprite = r.Picture;
 			});
 		}
 		else

@@ -158,7 +158,7 @@ public class UIRoom : MonoBehaviour
             rtmRoom.anchoredPosition = pos;
         }
 
-        pos.y = Y_START - 1f;
+        pos.y = Y_START;
         rtmRoom.anchoredPosition = pos;
     }
 }

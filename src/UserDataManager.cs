@@ -43,7 +43,7 @@ public class UserDataManager
             // Time.time in microseconds, and a random value below 1000000000. For example, 255 is
             // written as FF.
             uniqueID = Application.systemLanguage + string.Format("{0:X}", Convert.ToInt32(totalSecond))
-                + string.Format("{0:X}", Convert.ToInt32(Time.time * 1000000)) + string.Format("{0:X}", random.Next(1000000000));
+                + string.Format("{0:X}", Convert.ToInt64(Time.time * 1000000)) + string.Format("{0:X}", random.Next(1000000000));
 
             Debug.Log("Generated Unique ID: " + uniqueID);
             SetString(KEY_UNIQUE_ID, uniqueID);

@@ -183,6 +183,7 @@ public class BattleTests
         for (int i = 0; i < 90 && !Pvp.Visible; i++) Play.Wait(0.1f);
         Play.Wait(1.1f);
         Play.Do("tap PVPPanel.OnBtnSelect 0");
+        Play.Do("tap PVPPanel.Hide");
         Play.Wait(2.1f);
         Assert.Equal(0L, Game.Score);
         Assert.True(PVPAdPopup.Instance.Visible);

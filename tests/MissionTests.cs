@@ -47,6 +47,9 @@ public class MissionTests
         Play.Do("tap UIMissionItem#9.OnBtnClicked");
         Assert.Equal(5, U.Gem);
         Assert.False(Cell(9).btnReward.gameObject.activeSelf);
+        // A list recycles its cells: the claimed one may come back for a mission with an open tier.
+        Cell(9).SetData(1, DataManager.Mission.GetData(1));
+        Assert.True(Cell(9).btnReward.gameObject.activeSelf);
         Assert.Empty(Engine.Errors);
     }
 

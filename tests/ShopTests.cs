@@ -265,6 +265,15 @@ public class ShopTests : IDisposable
         Play.Wait(2);
         Assert.Contains("DailyPopup/txtTimer: NOW", Play.Show());
         Assert.True(DailyPopup.Instance.btnLever.interactable);
+
+        // A bought spin while the free one is due pays, and the popup can close afterwards.
+        UserData.Current.Spins = 1;
+        int before = UserData.Current.Rolls;
+        Spin();
+        Assert.True(UserData.Current.Rolls > before);
+        Play.Do("tap DailyPopup.OnBtnCancel");
+        Play.Wait(1);
+        Assert.False(DailyPopup.Instance.Visible);
         Assert.Empty(Engine.Errors);
     }
 }

@@ -60,7 +60,7 @@ namespace UnityEngine
             }
         }
 
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity)
+        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = ~0)
         {
             hitInfo = default;
             var dir = direction.normalized;
@@ -69,7 +69,7 @@ namespace UnityEngine
             foreach (var c in Object.FindObjectsOfType<Collider>())
             {
                 var body = c.attachedRigidbody;
-                if (!c.enabled || (body != null && body.gameObject != c.gameObject && c != (body.face ?? c))) continue;
+                if (!c.enabled || (layerMask & 1 << c.gameObject.layer) == 0 || (body != null && body.gameObject != c.gameObject && c != (body.face ?? c))) continue;
                 var center = c.transform.position;
                 float along = Vector3.Dot(center - origin, dir);
                 float radius = 0.5f * Mathf.Max(Mathf.Abs(c.transform.lossyScale.x), Mathf.Max(Mathf.Abs(c.transform.lossyScale.y), Mathf.Abs(c.transform.lossyScale.z)));
