@@ -75,9 +75,10 @@ public class PVPAdPopup : BasePopup<PVPAdPopup>
 		AdsManager.Instance.Show(() =>
 		{
 			// The ad gives half, truncated to a whole number, so 1001 recovers 500.
-			GamePanel.Instance.Score += (long)(money * 0.5f);
+			long recovered = (long)(money * 0.5f);
+			GamePanel.Instance.Score += recovered;
 
-			UIMessage.Instance.Show(string.Empty, GoogleDocsLocalization.Instance.Format("message_recover_money", (long)(money * 0.5f)));
+			UIMessage.Instance.Show(string.Empty, GoogleDocsLocalization.Instance.Format("message_recover_money", recovered));
 
 			OnBtnCancel();
 			
