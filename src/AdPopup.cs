@@ -84,14 +84,14 @@ public class AdPopup : BasePopup<AdPopup>
                     // rolls.
                     UserData.Current.Rolls += rolls;
 
-                    SSingleton<UIMessage>.Instance.Show(GoogleDocsLocalization.Instance.Get("popup_ad_reward"), GoogleDocsLocalization.Instance.Format("get_rolls", rolls));
+                    UIMessage.Instance.Show(GoogleDocsLocalization.Instance.Get("popup_ad_reward"), GoogleDocsLocalization.Instance.Format("get_rolls", rolls));
 
                     Tapjoy.TrackEvent("AdPopup", "Roll", rolls);
                     break;
                 case eType.Money:
                     GamePanel.Instance.Score += money;
 
-                    SSingleton<UIMessage>.Instance.Show(GoogleDocsLocalization.Instance.Get("popup_ad_reward"), GoogleDocsLocalization.Instance.Format("message_money_increase", money));
+                    UIMessage.Instance.Show(GoogleDocsLocalization.Instance.Get("popup_ad_reward"), GoogleDocsLocalization.Instance.Format("message_money_increase", money));
 
                     PVPPanel.Instance.particle.Play();
 

@@ -63,7 +63,7 @@ public class AdsManager : SSingleton<AdsManager>
 
         // Backdates the last video by one interval, so VideoAdInterval is zero at sync and the
         // first video is allowed at once.
-        SSingleton<TimeManager>.Instance.AfterSync(delegate(long time) { lastVideoAd = time - VIDEO_AD_INTERVAL; });
+        TimeManager.Instance.AfterSync(delegate(long time) { lastVideoAd = time - VIDEO_AD_INTERVAL; });
     }
 
     public void ShowBottom()

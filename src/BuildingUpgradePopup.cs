@@ -28,9 +28,9 @@ public class BuildingUpgradePopup : BasePopup<BuildingUpgradePopup>
         // upgrades.
         data.level = UserData.Current.BuildingLevel[data.index];
 
-        txtName.text = SSingleton<BuildingPanel>.Instance.Current.name;
+        txtName.text = BuildingPanel.Instance.Current.name;
 
-        imgBuilding.sprite = SSingleton<SpriteManager>.Instance[data.icon];
+        imgBuilding.sprite = SpriteManager.Instance[data.icon];
 
         Refresh();
     }
@@ -60,7 +60,7 @@ public class BuildingUpgradePopup : BasePopup<BuildingUpgradePopup>
         // GamePanel.Score.
         if (UserData.Current.Money < price)
         {
-            SSingleton<UIMessage>.Instance.Show(string.Empty, GoogleDocsLocalization.Instance.Get("not_enough_money"));
+            UIMessage.Instance.Show(string.Empty, GoogleDocsLocalization.Instance.Get("not_enough_money"));
             return;
         }
 
@@ -75,10 +75,10 @@ public class BuildingUpgradePopup : BasePopup<BuildingUpgradePopup>
 
         BuildingPanel.Instance.Refresh();
 
-        SSingleton<UIMessage>.Instance.Show(string.Empty, GoogleDocsLocalization.Instance.Get("message_building_upgrade_success"));
+        UIMessage.Instance.Show(string.Empty, GoogleDocsLocalization.Instance.Get("message_building_upgrade_success"));
 
         Refresh();
 
-        SSingleton<SoundManager>.Instance.Play("construct");
+        SoundManager.Instance.Play("construct");
     }
 }

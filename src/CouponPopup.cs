@@ -31,15 +31,15 @@ public class CouponPopup : BasePopup<CouponPopup>
                     // neither shows no message, yet still clears the input.
                     if (data.Gem > 0 && data.Roll > 0)
                     {
-                        SSingleton<UIMessage>.Instance.Show(string.Empty, GoogleDocsLocalization.Instance.Format("get_rolls_gems", data.Roll, data.Gem));
+                        UIMessage.Instance.Show(string.Empty, GoogleDocsLocalization.Instance.Format("get_rolls_gems", data.Roll, data.Gem));
                     }
                     else if (data.Gem > 0)
                     {
-                        SSingleton<UIMessage>.Instance.Show(string.Empty, GoogleDocsLocalization.Instance.Format("get_gems", data.Gem));
+                        UIMessage.Instance.Show(string.Empty, GoogleDocsLocalization.Instance.Format("get_gems", data.Gem));
                     }
                     else if (data.Roll > 0)
                     {
-                        SSingleton<UIMessage>.Instance.Show(string.Empty, GoogleDocsLocalization.Instance.Format("get_rolls", data.Roll));
+                        UIMessage.Instance.Show(string.Empty, GoogleDocsLocalization.Instance.Format("get_rolls", data.Roll));
                     }
 
                     UserData.Current.Gem += data.Gem;

@@ -74,7 +74,7 @@ public class DailyPopup : BasePopup<DailyPopup>, IEnhancedScrollerDelegate
 
             if (!btnLever.interactable)
             {
-                SSingleton<UIMessage>.Instance.Show(GoogleDocsLocalization.Instance.Get("message_daily_rolls_title"), GoogleDocsLocalization.Instance.Format("message_daily_rolls_message", ROLLS[dataIndex]));
+                UIMessage.Instance.Show(GoogleDocsLocalization.Instance.Get("message_daily_rolls_title"), GoogleDocsLocalization.Instance.Format("message_daily_rolls_message", ROLLS[dataIndex]));
 
                 this.scroller.snapping = false;
 
@@ -209,7 +209,7 @@ public class DailyPopup : BasePopup<DailyPopup>, IEnhancedScrollerDelegate
 
         state = eState.Down;
 
-        imgLever.sprite = SSingleton<SpriteManager>.Instance["but_pull"];
+        imgLever.sprite = SpriteManager.Instance["but_pull"];
     }
 
     public void OnPointerUp(BaseEventData data)
@@ -220,7 +220,7 @@ public class DailyPopup : BasePopup<DailyPopup>, IEnhancedScrollerDelegate
 
             OnBtnLever(-UnityEngine.Random.Range(5000f, 5100f));
 
-            imgLever.sprite = SSingleton<SpriteManager>.Instance["but_stay"];
+            imgLever.sprite = SpriteManager.Instance["but_stay"];
         }
     }
 
@@ -296,7 +296,7 @@ public class DailyPopup : BasePopup<DailyPopup>, IEnhancedScrollerDelegate
 
         txtTimer.text = TimeManager.ToString(UserData.Current.DailyTime + INTERVAL - TimeManager.CurrentTime, TimeManager.TimeFormat.HMS);
 
-        SSingleton<SoundManager>.Instance.Play("slot");
+        SoundManager.Instance.Play("slot");
     }
 
     public void OnBtnMoreSpins()

@@ -179,15 +179,15 @@ public class PVPPanel : SSingleton<PVPPanel>, IEnhancedScrollerDelegate
 
             particle.Play();
 
-            SSingleton<SoundManager>.Instance.Play("coin");
-            SSingleton<SoundManager>.Instance.Play("pvp_win");
+            SoundManager.Instance.Play("coin");
+            SoundManager.Instance.Play("pvp_win");
 
             GamePanel.Instance.StartCoroutine(AnimAds(true));
         }
         else {
             GamePanel.Instance.Score -= reward;
 
-            SSingleton<SoundManager>.Instance.Play("pvp_lose");
+            SoundManager.Instance.Play("pvp_lose");
 
             // On a loss, the ad offer appears only when the score is exactly zero or the bet was
             // all-in.
@@ -314,8 +314,8 @@ public class PVPPanel : SSingleton<PVPPanel>, IEnhancedScrollerDelegate
 			imgSafes[(index + 1) % 2].sprite = texSafe[2];
             particle.Play();
 
-            SSingleton<SoundManager>.Instance.Play("coin");
-            SSingleton<SoundManager>.Instance.Play("pvp_win");
+            SoundManager.Instance.Play("coin");
+            SoundManager.Instance.Play("pvp_win");
 
             GamePanel.Instance.StartCoroutine(AnimAds(true));
 			Tapjoy.TrackEvent("PVP", "Win", 1);
@@ -324,7 +324,7 @@ public class PVPPanel : SSingleton<PVPPanel>, IEnhancedScrollerDelegate
         {
             GamePanel.Instance.Score -= reward;
 
-            SSingleton<SoundManager>.Instance.Play("pvp_lose");
+            SoundManager.Instance.Play("pvp_lose");
 
 			imgSafes[(index + 1) % 2].sprite = texSafe[1];
 			imgSafes[index].sprite = texSafe[2];

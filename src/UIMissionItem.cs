@@ -24,8 +24,8 @@ public class UIMissionItem : EnhancedScrollerCellView
 	{
 		this.data = data;
 
-		this.imgBackground.sprite = SSingleton<SpriteManager>.Instance.ListLine[dataIndex % 2];
-		this.imgIcon.sprite = this.data.type == MissionData.eType.Gem ? SSingleton<SpriteManager>.Instance.ShopGems[0] : SSingleton<SpriteManager>.Instance.ShopRolls[0];
+		this.imgBackground.sprite = SpriteManager.Instance.ListLine[dataIndex % 2];
+		this.imgIcon.sprite = this.data.type == MissionData.eType.Gem ? SpriteManager.Instance.ShopGems[0] : SpriteManager.Instance.ShopRolls[0];
 
 		int count = this.data.goals.Length;
 		// The prefab holds five stars, so at most five goal tiers can be shown; a goals array
@@ -170,7 +170,7 @@ public class UIMissionItem : EnhancedScrollerCellView
 
 	public void OnBtnClicked()
 	{
-		SSingleton<SoundManager>.Instance.Play("button");
+		SoundManager.Instance.Play("button");
 
 		// For action missions not yet cleared, a click runs the action and re-checks instead of
 		// paying out, so no reward is granted on that click.
@@ -181,9 +181,9 @@ public class UIMissionItem : EnhancedScrollerCellView
 				switch (this.data.index)
 				{
 					case 9:
-						{ SSingleton<OptionPopup>.Instance.OnBtnShare(); break; }
+						{ OptionPopup.Instance.OnBtnShare(); break; }
 					case 10:
-						{ SSingleton<OptionPopup>.Instance.OnBtnReview(); break; }
+						{ OptionPopup.Instance.OnBtnReview(); break; }
 					case 11:
 						{ GamePanel.Instance.OnBtnPromotion(); break; }
 				}
@@ -203,7 +203,7 @@ public class UIMissionItem : EnhancedScrollerCellView
 		{
 			UserData.Current.Gem += this.data.rewards[clearCount];
 
-			SSingleton<UIMessage>.Instance.Show(GoogleDocsLocalization.Instance.Get("message_mission_complete"), GoogleDocsLocalization.Instance.Format("get_gems", data.rewards[clearCount]));
+			UIMessage.Instance.Show(GoogleDocsLocalization.Instance.Get("message_mission_complete"), GoogleDocsLocalization.Instance.Format("get_gems", data.rewards[clearCount]));
 
 			TapjoyUnity.Tapjoy.TrackEvent("Mission", "Gem", data.rewards[clearCount]);
 		}
@@ -220,7 +220,7 @@ public class UIMissionItem : EnhancedScrollerCellView
 				}
 			});
 
-            SSingleton<UIMessage>.Instance.Show(GoogleDocsLocalization.Instance.Get("message_mission_complete"), GoogleDocsLocalization.Instance.Format("get_rolls", data.rewards[clearCount]));
+            UIMessage.Instance.Show(GoogleDocsLocalization.Instance.Get("message_mission_complete"), GoogleDocsLocalization.Instance.Format("get_rolls", data.rewards[clearCount]));
 
 			TapjoyUnity.Tapjoy.TrackEvent("Mission", "Roll", data.rewards[clearCount]);
 		}

@@ -34,12 +34,12 @@ public class UIRankingItem : EnhancedScrollerCellView
 
 		// Sprite 2 marks the local player's own row; other rows alternate between sprites 0 and 1
 		// by rank parity.
-		this.imgBackground.sprite = SSingleton<SpriteManager>.Instance.RankingBar[this.ranking.UserID == UserData.Current.ID ? 2 : this.ranking.Ranking % 2];
+		this.imgBackground.sprite = SpriteManager.Instance.RankingBar[this.ranking.UserID == UserData.Current.ID ? 2 : this.ranking.Ranking % 2];
 
         this.txtRanking.text = string.Format("{0}", this.ranking.Ranking);
         this.txtName.text = this.ranking.Name;
         this.txtMoney.text = string.Format("${0:N0}", this.ranking.Money);
-		this.imgFlag.sprite = SSingleton<SpriteManager>.Instance.GetSpriteFromAtlas("Atlas/flags", ranking.Locale);
+		this.imgFlag.sprite = SpriteManager.Instance.GetSpriteFromAtlas("Atlas/flags", ranking.Locale);
 		// An empty locale hides the flag instead of showing a failed atlas lookup.
 		this.imgFlag.gameObject.SetActive(this.ranking.Locale.Length > 0);
 
@@ -47,7 +47,7 @@ public class UIRankingItem : EnhancedScrollerCellView
 		{
 			// Show the guest picture while the profile loads, so a recycled cell never briefly
 			// shows the previous player's photo.
-			imgPicture.sprite = SSingleton<SpriteManager>.Instance.GuestPicture;
+			imgPicture.sprite = SpriteManager.Instance.GuestPicture;
 			this.ranking.LoadProfile(delegate(pRanking r)
 			{
 				if (r == this.ranking)
@@ -56,7 +56,7 @@ public class UIRankingItem : EnhancedScrollerCellView
 		}
 		else
 		{
-			this.imgPicture.sprite = SSingleton<SpriteManager>.Instance.GuestPicture;
+			this.imgPicture.sprite = SpriteManager.Instance.GuestPicture;
 		}
     }
 }

@@ -33,7 +33,7 @@ public class UIShopItem : EnhancedScrollerCellView
 					this.txtPrice.text = BillingManager.Instance.Price(ShopPopup.ITEMS[dataIndex]); 
 					this.imgGem.gameObject.SetActive(false); 
 
-					this.imgBackground.sprite = SSingleton<SpriteManager>.Instance.ListLine[dataIndex % 2];
+					this.imgBackground.sprite = SpriteManager.Instance.ListLine[dataIndex % 2];
 
 					break;
 				}
@@ -42,7 +42,7 @@ public class UIShopItem : EnhancedScrollerCellView
 					this.txtPrice.text = data.price.ToString("N0");
 					this.imgGem.gameObject.SetActive(true);
 
-					this.imgBackground.sprite = SSingleton<SpriteManager>.Instance.ListLine[dataIndex % 2];
+					this.imgBackground.sprite = SpriteManager.Instance.ListLine[dataIndex % 2];
 
 					break;
 				}
@@ -52,7 +52,7 @@ public class UIShopItem : EnhancedScrollerCellView
 					// 3 is the battle upgrade, others buy money for gems.
 					if(dataIndex == 0)
 					{
-						this.txtPrice.text = SSingleton<TapjoyHandler>.Instance.Balance.ToString();
+						this.txtPrice.text = TapjoyHandler.Instance.Balance.ToString();
 					}
 					else if (dataIndex == 3)
 					{
@@ -66,7 +66,7 @@ public class UIShopItem : EnhancedScrollerCellView
 						this.imgGem.gameObject.SetActive(true);
 					}
 
-					this.imgBackground.sprite = SSingleton<SpriteManager>.Instance.ListLine[dataIndex % 2];
+					this.imgBackground.sprite = SpriteManager.Instance.ListLine[dataIndex % 2];
 				break;
 			}
 		}
@@ -104,11 +104,11 @@ public class UIShopItem : EnhancedScrollerCellView
 							}
 						});
 
-						SSingleton<UIMessage>.Instance.Show(string.Empty, GoogleDocsLocalization.Instance.Format("purchase_rolls", this.data.count));
+						UIMessage.Instance.Show(string.Empty, GoogleDocsLocalization.Instance.Format("purchase_rolls", this.data.count));
 					}
 					else
 					{
-						SSingleton<UIMessage>.Instance.Show(string.Empty, GoogleDocsLocalization.Instance.Get("not_enough_gem"));
+						UIMessage.Instance.Show(string.Empty, GoogleDocsLocalization.Instance.Get("not_enough_gem"));
 					}
 				break;
 			}
@@ -136,13 +136,13 @@ public class UIShopItem : EnhancedScrollerCellView
 						this.txtPrice.text = this.data.price.ToString();
 						this.btnBuy.SetActive(UserData.Current.PVPRate < 0.9f);
 
-						SSingleton<UIMessage>.Instance.Show(string.Empty, GoogleDocsLocalization.Instance.Get("message_upgrade_complete"));
+						UIMessage.Instance.Show(string.Empty, GoogleDocsLocalization.Instance.Get("message_upgrade_complete"));
 
 						TapjoyUnity.Tapjoy.TrackEvent("Shop", "PVP", 1);
 					}
 					else
 					{
-						SSingleton<UIMessage>.Instance.Show(string.Empty, GoogleDocsLocalization.Instance.Get("not_enough_gem"));
+						UIMessage.Instance.Show(string.Empty, GoogleDocsLocalization.Instance.Get("not_enough_gem"));
 					}
 				}
 				else
@@ -152,15 +152,15 @@ public class UIShopItem : EnhancedScrollerCellView
 						UserData.Current.Gem -= this.data.price;
 						GamePanel.Instance.Score += this.data.count;
 
-						SSingleton<UIMessage>.Instance.Show(string.Empty, GoogleDocsLocalization.Instance.Format("purchase_money", this.data.count));
+						UIMessage.Instance.Show(string.Empty, GoogleDocsLocalization.Instance.Format("purchase_money", this.data.count));
 
-						SSingleton<PVPPanel>.Instance.particle.Play();
+						PVPPanel.Instance.particle.Play();
 
 						TapjoyUnity.Tapjoy.TrackEvent("Shop", "Money", this.data.count);
 					}
 					else
 					{
-						SSingleton<UIMessage>.Instance.Show(string.Empty, GoogleDocsLocalization.Instance.Get("not_enough_gem"));
+						UIMessage.Instance.Show(string.Empty, GoogleDocsLocalization.Instance.Get("not_enough_gem"));
 					}
 				}
 				break;
@@ -172,24 +172,24 @@ public class UIShopItem : EnhancedScrollerCellView
 	{
 		// With a positive balance the whole balance is spent into gems; with none the offerwall
 		// opens to earn more.
-		if (SSingleton<TapjoyHandler>.Instance.Balance > 0)
+		if (TapjoyHandler.Instance.Balance > 0)
 		{
-			SSingleton<TapjoyHandler>.Instance.Spend(SSingleton<TapjoyHandler>.Instance.Balance,
+			TapjoyHandler.Instance.Spend(TapjoyHandler.Instance.Balance,
 				delegate(int gem)
 				{
 					UserData.Current.Gem += gem;
 
 					TapjoyUnity.Tapjoy.TrackEvent("Shop", "Offerwall", gem);
 
-					SSingleton<UIMessage>.Instance.Show(string.Empty, GoogleDocsLocalization.Instance.Format("get_gems", gem));
+					UIMessage.Instance.Show(string.Empty, GoogleDocsLocalization.Instance.Format("get_gems", gem));
 
 					// After spending, the price label shows the balance that is left.
-					this.txtPrice.text = SSingleton<TapjoyHandler>.Instance.Balance.ToString();
+					this.txtPrice.text = TapjoyHandler.Instance.Balance.ToString();
 				});
 		}
 		else
 		{
-			SSingleton<TapjoyHandler>.Instance.ShowOfferwall();
+			TapjoyHandler.Instance.ShowOfferwall();
 		}
 	}
 

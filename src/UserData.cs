@@ -460,7 +460,7 @@ public class UserData
     {
         Clear();
         UserDataManager.Reset();
-        SSingleton<TimeManager>.Instance.Clear();
+        TimeManager.Instance.Clear();
         UserController.Clear();
         SceneManager.LoadScene((int)SceneID.LOADING);
     }
@@ -490,8 +490,8 @@ public class UserData
                         LoginType = LOGIN_FACEBOOK;
                         FacebookID = result.ResultDictionary["user_id"].ToString();
                         GetFacebookInfo();
-                        if (SSingleton<OptionPopup>.Instance.Visible)
-                            SSingleton<OptionPopup>.Instance.OnBtnCancel();
+                        if (OptionPopup.Instance.Visible)
+                            OptionPopup.Instance.OnBtnCancel();
                         // Google is disconnected after a Facebook login, so only one provider
                         // stays connected.
                         if (GooglePlayConnection.Instance.IsConnected)
@@ -512,7 +512,7 @@ public class UserData
             Name = result_name.ResultDictionary["name"].ToString();
             CheckExist(LOGIN_FACEBOOK, FacebookID);
             SimpleChatListener.Instance.ChangeName();
-            SSingleton<RankingPanel>.Instance.Refresh();
+            RankingPanel.Instance.Refresh();
             // Example: "en_US" becomes "en-US", is 5 characters long, and yields "us". Locales of
             // any other length leave Locale unchanged.
             string locale = result_name.ResultDictionary["locale"].ToString().Replace("_", "-");
@@ -563,8 +563,8 @@ public class UserData
                 CheckExist(LOGIN_GOOGLE, GooglePlayManager.Instance.player.playerId);
                 SimpleChatListener.Instance.ChangeName();
             };
-            if (SSingleton<OptionPopup>.Instance.Visible)
-                SSingleton<OptionPopup>.Instance.OnBtnCancel();
+            if (OptionPopup.Instance.Visible)
+                OptionPopup.Instance.OnBtnCancel();
         }
     }
 
