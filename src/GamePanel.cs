@@ -167,12 +167,12 @@ public class GamePanel : BasePanel
         {
             // Once the player reaches 10 gems, the upgrade hint hand is shown at most once per
             // tutorial flag. The upgrade-0 hint is checked before the upgrade-1 hint.
-            if (UserData.Current.UpgradeLevel[0] == 0 && value >= 10 && !UserData.Current.Tutorials[3])
+            if (UserData.Current.UpgradeLevel[UserData.UPGRADE_PLAYER] == 0 && value >= 10 && !UserData.Current.Tutorials[3])
             {
                 UserData.Current.Tutorials[3] = true;
                 imgHand[0].SetActive(true);
             }
-            else if (UserData.Current.UpgradeLevel[1] == 0 && value >= 10 && !UserData.Current.Tutorials[6])
+            else if (UserData.Current.UpgradeLevel[UserData.UPGRADE_DICE] == 0 && value >= 10 && !UserData.Current.Tutorials[6])
             {
                 UserData.Current.Tutorials[6] = true;
                 imgHand[1].SetActive(true);
@@ -202,9 +202,9 @@ public class GamePanel : BasePanel
         InitMissionChangeHandler();
 
         Score = UserData.Current.Money;
-        // This local shadows the level field. Upgrade level 1 picks the dice sprite, and the dice
+        // This local shadows the level field. The dice upgrade level picks the dice sprite, and the dice
         // image is hidden once the level runs past the sprite list.
-        int level = UserData.Current.UpgradeLevel[1];
+        int level = UserData.Current.UpgradeLevel[UserData.UPGRADE_DICE];
         if (level >= Instance.texDice.Length)
         {
             Instance.imgDice.gameObject.SetActive(false);
@@ -281,11 +281,11 @@ public class GamePanel : BasePanel
         {
             CheckQuest(6);
         });
-        UserDataManager.AddIntValueChangedHandler(UserData.Current.UpgradeLevel.GetKey(1), (value) =>
+        UserDataManager.AddIntValueChangedHandler(UserData.Current.UpgradeLevel.GetKey(UserData.UPGRADE_DICE), (value) =>
         {
             CheckQuest(7);
         });
-        UserDataManager.AddIntValueChangedHandler(UserData.Current.UpgradeLevel.GetKey(0), (value) =>
+        UserDataManager.AddIntValueChangedHandler(UserData.Current.UpgradeLevel.GetKey(UserData.UPGRADE_PLAYER), (value) =>
         {
             CheckQuest(8);
         });

@@ -53,7 +53,7 @@ public class ItemUpgradePopup : BasePopup<ItemUpgradePopup>
 
 		if (type == 0)
 		{
-			current = UserData.Current.UpgradeLevel[1];
+			current = UserData.Current.UpgradeLevel[UserData.UPGRADE_DICE];
 
 			txtName.text = GoogleDocsLocalization.Instance.Get(string.Format("dice_{0:00}", current + 1));
 			imgItem.sprite = GamePanel.Instance.texDice[current];
@@ -83,7 +83,7 @@ public class ItemUpgradePopup : BasePopup<ItemUpgradePopup>
 
 			// The hint appears only once. The flag is set as soon as it shows, whether or not the
 			// player buys. Price (10) equals the level-0 cost.
-			if (UserData.Current.UpgradeLevel[1] == 0 && UserData.Current.Gem >= Price && !UserData.Current.Tutorials[5])
+			if (UserData.Current.UpgradeLevel[UserData.UPGRADE_DICE] == 0 && UserData.Current.Gem >= Price && !UserData.Current.Tutorials[5])
 			{
 				UserData.Current.Tutorials[5] = true;
 
@@ -92,7 +92,7 @@ public class ItemUpgradePopup : BasePopup<ItemUpgradePopup>
 		}
 		else if (type == 1)
 		{
-			current = UserData.Current.UpgradeLevel[0];
+			current = UserData.Current.UpgradeLevel[UserData.UPGRADE_PLAYER];
 		
 			txtName.text = GoogleDocsLocalization.Instance.Get(string.Format("car_{0:00}", current + 1));
 			imgItem.sprite = Player.Instance.texPlayer[current + 1];
@@ -124,7 +124,7 @@ public class ItemUpgradePopup : BasePopup<ItemUpgradePopup>
 				UserData.Current.Tutorials[2] = true;
 			}
 
-			if (UserData.Current.UpgradeLevel[0] == 0 && UserData.Current.Gem >= Price && !UserData.Current.Tutorials[4])
+			if (UserData.Current.UpgradeLevel[UserData.UPGRADE_PLAYER] == 0 && UserData.Current.Gem >= Price && !UserData.Current.Tutorials[4])
 			{
 				UserData.Current.Tutorials[4] = true;
 
@@ -155,7 +155,7 @@ public class ItemUpgradePopup : BasePopup<ItemUpgradePopup>
 
 		if (type == 0)
 		{		
-			UserData.Current.UpgradeLevel[1] = current;
+			UserData.Current.UpgradeLevel[UserData.UPGRADE_DICE] = current;
 
 			// 600 seconds is 10 minutes, matching the interval preview in Show.
 			UserData.Current.RollsInterval -= 60 * 10;
@@ -179,7 +179,7 @@ public class ItemUpgradePopup : BasePopup<ItemUpgradePopup>
 		}
 		else if (type == 1)
 		{
-			UserData.Current.UpgradeLevel[0] = current;
+			UserData.Current.UpgradeLevel[UserData.UPGRADE_PLAYER] = current;
 
 			Player.Instance.Change();
 

@@ -99,8 +99,8 @@ public class MissionPopup : BasePopup<MissionPopup>, IEnhancedScrollerDelegate
             case MISSION_DAILY_5MIN: current = UserData.Current.MissionDaily5Min; break;
             case MISSION_PVP: current = UserData.Current.PVPWin; break;
             case MISSION_BUILDINGS: current = UserData.Current.BuildingCount; break;
-            case MISSION_DICE: current = UserData.Current.UpgradeLevel[1]; break;
-            case MISSION_CAR: current = UserData.Current.UpgradeLevel[0]; break;
+            case MISSION_DICE: current = UserData.Current.UpgradeLevel[UserData.UPGRADE_DICE]; break;
+            case MISSION_CAR: current = UserData.Current.UpgradeLevel[UserData.UPGRADE_PLAYER]; break;
             case MISSION_SHARE: current = UserData.Current.Share; break;
             case MISSION_REVIEW: current = UserData.Current.Review; break;
             case MISSION_THEKINGOFLOVE: current = UserData.Current.Mission[index]; break;

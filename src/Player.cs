@@ -111,6 +111,6 @@ public class Player : MonoBehaviour
 
 	public void Change()
 	{
-		imgPlayer.sprite = texPlayer[UserData.Current.UpgradeLevel[0]];
+		imgPlayer.sprite = texPlayer[UserData.Current.UpgradeLevel[UserData.UPGRADE_PLAYER]];
 	}
 }

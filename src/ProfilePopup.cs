@@ -60,7 +60,7 @@ public class ProfilePopup : BasePopup<ProfilePopup>
 		GamePanel.Instance.imgHand[0].SetActive(false);
 
 		// 10 matches the level-0 car upgrade price.
-		if (UserData.Current.UpgradeLevel[0] == 0 && UserData.Current.Gem >= 10 && !UserData.Current.Tutorials[2])
+		if (UserData.Current.UpgradeLevel[UserData.UPGRADE_PLAYER] == 0 && UserData.Current.Gem >= 10 && !UserData.Current.Tutorials[2])
 		{
 			imgHand.SetActive(true);
 		}
@@ -70,7 +70,7 @@ public class ProfilePopup : BasePopup<ProfilePopup>
 
 	public void ReloadCar()
 	{
-		int last = UserData.Current.UpgradeLevel[0];
+		int last = UserData.Current.UpgradeLevel[UserData.UPGRADE_PLAYER];
 
 		txtCarName[0].text = GoogleDocsLocalization.Instance.Get(string.Format("car_{0:00}", last));
 		// The current car is indexed by level, while the next car uses level + 1. At the last

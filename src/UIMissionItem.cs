@@ -66,9 +66,9 @@ public class UIMissionItem : EnhancedScrollerCellView
 			case 6:
 				{ value = UserData.Current.BuildingCount; break; }
 			case 7:
-				{ value = UserData.Current.UpgradeLevel[1]; break; }
+				{ value = UserData.Current.UpgradeLevel[UserData.UPGRADE_DICE]; break; }
 			case 8:
-				{ value = UserData.Current.UpgradeLevel[0]; break; }
+				{ value = UserData.Current.UpgradeLevel[UserData.UPGRADE_PLAYER]; break; }
 			case 9:
 				{ value = UserData.Current.Share; break; }
 			case 10:
