@@ -226,10 +226,10 @@ public class DailyPopup : BasePopup<DailyPopup>, IEnhancedScrollerDelegate
 
     public void OnBtnLever(float velocity)
     {
-        // The first spin ever, marked by tutorial flag 7, always lands on index 5 (50 rolls).
-        if (!UserData.Current.Tutorials[7])
+        // The first spin ever, marked by tutorial flag TUTORIAL_FIRST_DAILY, always lands on index 5 (50 rolls).
+        if (!UserData.Current.Tutorials[UserData.TUTORIAL_FIRST_DAILY])
         {
-            UserData.Current.Tutorials[7] = true;
+            UserData.Current.Tutorials[UserData.TUTORIAL_FIRST_DAILY] = true;
 
             result = 5;
         }

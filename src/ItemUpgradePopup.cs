@@ -83,9 +83,9 @@ public class ItemUpgradePopup : BasePopup<ItemUpgradePopup>
 
 			// The hint appears only once. The flag is set as soon as it shows, whether or not the
 			// player buys. Price (10) equals the level-0 cost.
-			if (UserData.Current.UpgradeLevel[UserData.UPGRADE_DICE] == 0 && UserData.Current.Gem >= Price && !UserData.Current.Tutorials[5])
+			if (UserData.Current.UpgradeLevel[UserData.UPGRADE_DICE] == 0 && UserData.Current.Gem >= Price && !UserData.Current.Tutorials[UserData.TUTORIAL_DICE_UPGRADE_BUTTON])
 			{
-				UserData.Current.Tutorials[5] = true;
+				UserData.Current.Tutorials[UserData.TUTORIAL_DICE_UPGRADE_BUTTON] = true;
 
 				imgHand.SetActive(true);
 			}
@@ -118,15 +118,15 @@ public class ItemUpgradePopup : BasePopup<ItemUpgradePopup>
 			txtTitle[3].text = GoogleDocsLocalization.Instance.Get("popup_car_income");
 
 			// Opening the car upgrade ends the profile hand hint for good.
-			if (!UserData.Current.Tutorials[2])
+			if (!UserData.Current.Tutorials[UserData.TUTORIAL_CAR_BUTTON])
 			{
 				ProfilePopup.Instance.imgHand.SetActive(false);
-				UserData.Current.Tutorials[2] = true;
+				UserData.Current.Tutorials[UserData.TUTORIAL_CAR_BUTTON] = true;
 			}
 
-			if (UserData.Current.UpgradeLevel[UserData.UPGRADE_PLAYER] == 0 && UserData.Current.Gem >= Price && !UserData.Current.Tutorials[4])
+			if (UserData.Current.UpgradeLevel[UserData.UPGRADE_PLAYER] == 0 && UserData.Current.Gem >= Price && !UserData.Current.Tutorials[UserData.TUTORIAL_CAR_UPGRADE_BUTTON])
 			{
-				UserData.Current.Tutorials[4] = true;
+				UserData.Current.Tutorials[UserData.TUTORIAL_CAR_UPGRADE_BUTTON] = true;
 
 				imgHand.SetActive(true);
 			}

@@ -60,7 +60,7 @@ public class ProfilePopup : BasePopup<ProfilePopup>
 		GamePanel.Instance.imgHand[0].SetActive(false);
 
 		// 10 matches the level-0 car upgrade price.
-		if (UserData.Current.UpgradeLevel[UserData.UPGRADE_PLAYER] == 0 && UserData.Current.Gem >= 10 && !UserData.Current.Tutorials[2])
+		if (UserData.Current.UpgradeLevel[UserData.UPGRADE_PLAYER] == 0 && UserData.Current.Gem >= 10 && !UserData.Current.Tutorials[UserData.TUTORIAL_CAR_BUTTON])
 		{
 			imgHand.SetActive(true);
 		}
