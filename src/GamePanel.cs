@@ -165,14 +165,14 @@ public class GamePanel : BasePanel
 
         UserDataManager.AddIntValueChangedHandler("key_user_gem", (value) =>
         {
-            // Once the player reaches 10 gems, the upgrade hint hand is shown at most once per
+            // Once the player has the level-0 upgrade price in gems, the upgrade hint hand is shown at most once per
             // tutorial flag. The upgrade-0 hint is checked before the upgrade-1 hint.
-            if (UserData.Current.UpgradeLevel[UserData.UPGRADE_PLAYER] == 0 && value >= 10 && !UserData.Current.Tutorials[UserData.TUTORIAL_CAR_PROFILE])
+            if (UserData.Current.UpgradeLevel[UserData.UPGRADE_PLAYER] == 0 && value >= ItemUpgradePopup.Price && !UserData.Current.Tutorials[UserData.TUTORIAL_CAR_PROFILE])
             {
                 UserData.Current.Tutorials[UserData.TUTORIAL_CAR_PROFILE] = true;
                 imgHand[0].SetActive(true);
             }
-            else if (UserData.Current.UpgradeLevel[UserData.UPGRADE_DICE] == 0 && value >= 10 && !UserData.Current.Tutorials[UserData.TUTORIAL_DICE_BUTTON])
+            else if (UserData.Current.UpgradeLevel[UserData.UPGRADE_DICE] == 0 && value >= ItemUpgradePopup.Price && !UserData.Current.Tutorials[UserData.TUTORIAL_DICE_BUTTON])
             {
                 UserData.Current.Tutorials[UserData.TUTORIAL_DICE_BUTTON] = true;
                 imgHand[1].SetActive(true);

@@ -70,7 +70,7 @@ public class ItemUpgradePopup : BasePopup<ItemUpgradePopup>
 			txtCapacity[0].text = UserData.Current.RollsMax.ToString();
 			txtCapacity[1].text = (UserData.Current.RollsMax + Price).ToString();
 
-			price = (int)(10 * Mathf.Pow(2, current));
+			price = (int)(Price * Mathf.Pow(2, current));
 			txtPrice.text = price.ToString();
 
 			txtTitle[0].text = GoogleDocsLocalization.Instance.Get("popup_dice_rolls");
@@ -108,7 +108,7 @@ public class ItemUpgradePopup : BasePopup<ItemUpgradePopup>
 			txtCapacity[0].text = string.Format("{0:P0}", current * 0.01f);
 			txtCapacity[1].text = string.Format("{0:P0}", (current + 1) * 0.01f);
 
-			price = (int)(10 * Mathf.Pow(2, current));
+			price = (int)(Price * Mathf.Pow(2, current));
 			txtPrice.text = price.ToString();
 
 			txtTitle[0].text = GoogleDocsLocalization.Instance.Get("popup_car_pvp");

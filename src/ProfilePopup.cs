@@ -59,8 +59,8 @@ public class ProfilePopup : BasePopup<ProfilePopup>
 
 		GamePanel.Instance.imgHand[0].SetActive(false);
 
-		// 10 matches the level-0 car upgrade price.
-		if (UserData.Current.UpgradeLevel[UserData.UPGRADE_PLAYER] == 0 && UserData.Current.Gem >= 10 && !UserData.Current.Tutorials[UserData.TUTORIAL_CAR_BUTTON])
+		// Price is the level-0 car upgrade cost.
+		if (UserData.Current.UpgradeLevel[UserData.UPGRADE_PLAYER] == 0 && UserData.Current.Gem >= ItemUpgradePopup.Price && !UserData.Current.Tutorials[UserData.TUTORIAL_CAR_BUTTON])
 		{
 			imgHand.SetActive(true);
 		}
