@@ -275,27 +275,27 @@ public class GamePanel : BasePanel
     {
         UserDataManager.AddIntValueChangedHandler("key_user_pvp", (value) =>
         {
-            CheckQuest(5);
+            CheckQuest(MissionPopup.MISSION_PVP);
         });
         UserDataManager.AddIntValueChangedHandler("key_user_building_count", (value) =>
         {
-            CheckQuest(6);
+            CheckQuest(MissionPopup.MISSION_BUILDINGS);
         });
         UserDataManager.AddIntValueChangedHandler(UserData.Current.UpgradeLevel.GetKey(UserData.UPGRADE_DICE), (value) =>
         {
-            CheckQuest(7);
+            CheckQuest(MissionPopup.MISSION_DICE);
         });
         UserDataManager.AddIntValueChangedHandler(UserData.Current.UpgradeLevel.GetKey(UserData.UPGRADE_PLAYER), (value) =>
         {
-            CheckQuest(8);
+            CheckQuest(MissionPopup.MISSION_CAR);
         });
         UserDataManager.AddIntValueChangedHandler("key_share", (value) =>
         {
-            CheckQuest(9);
+            CheckQuest(MissionPopup.MISSION_SHARE);
         });
         UserDataManager.AddIntValueChangedHandler("key_review", (value) =>
         {
-            CheckQuest(10);
+            CheckQuest(MissionPopup.MISSION_REVIEW);
         });
 
         // A change to any of the four mission counters rechecks every mission.

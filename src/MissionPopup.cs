@@ -61,7 +61,7 @@ public class MissionPopup : BasePopup<MissionPopup>, IEnhancedScrollerDelegate
 		{
 			UserData.Current.MissionDaily5MinDate = date;
             UserData.Current.MissionDaily5Min = 0;
-            UserData.Current.MissionComplete[0] = 0;
+            UserData.Current.MissionComplete[MISSION_DAILY_5MIN] = 0;
 		}
 
 		UserData.Current.MissionDaily5Min++;

@@ -59,21 +59,21 @@ public class UIMissionItem : EnhancedScrollerCellView
 
 		switch (this.data.index)
 		{
-			case 0:
+			case MissionPopup.MISSION_DAILY_5MIN:
 				{ value = UserData.Current.MissionDaily5Min; break; }
-			case 5:
+			case MissionPopup.MISSION_PVP:
 				{ value = UserData.Current.PVPWin; break; }
-			case 6:
+			case MissionPopup.MISSION_BUILDINGS:
 				{ value = UserData.Current.BuildingCount; break; }
-			case 7:
+			case MissionPopup.MISSION_DICE:
 				{ value = UserData.Current.UpgradeLevel[UserData.UPGRADE_DICE]; break; }
-			case 8:
+			case MissionPopup.MISSION_CAR:
 				{ value = UserData.Current.UpgradeLevel[UserData.UPGRADE_PLAYER]; break; }
-			case 9:
+			case MissionPopup.MISSION_SHARE:
 				{ value = UserData.Current.Share; break; }
-			case 10:
+			case MissionPopup.MISSION_REVIEW:
 				{ value = UserData.Current.Review; break; }
-			case 11:
+			case MissionPopup.MISSION_THEKINGOFLOVE:
 				{ value = UserData.Current.Mission[this.data.index]; break; }
 			// Missions without a dedicated counter read Mission at index minus one, while mission
 			// 11 reads its own index; the two mappings differ by one.
@@ -98,7 +98,7 @@ public class UIMissionItem : EnhancedScrollerCellView
 
 			this.btnReward.gameObject.SetActive(true);
 
-			if (this.data.index == 0)
+			if (this.data.index == MissionPopup.MISSION_DAILY_5MIN)
 			{
 				// The timed mission's goal is in seconds, shown as minutes in the title, e.g. a
 				// goal of 300 goes through GetMinute for the title text.
@@ -112,7 +112,7 @@ public class UIMissionItem : EnhancedScrollerCellView
 			}
 			this.clear = value >= data.goals[clearCount];
 
-			if (this.data.index == 9 || this.data.index == 10 || this.data.index == 11)
+			if (this.data.index == MissionPopup.MISSION_SHARE || this.data.index == MissionPopup.MISSION_REVIEW || this.data.index == MissionPopup.MISSION_THEKINGOFLOVE)
 			{
 				// Until the action is done, the button stays clickable to launch it and the label
 				// is widened by dropping the reward icon (left offset 10 instead of 50).
@@ -121,11 +121,11 @@ public class UIMissionItem : EnhancedScrollerCellView
 					this.btnReward.interactable = true;
 					switch (this.data.index)
 					{
-						case 9:
+						case MissionPopup.MISSION_SHARE:
 							{ this.txtReward.text = GoogleDocsLocalization.Instance.Get("share"); break; }
-						case 10:
+						case MissionPopup.MISSION_REVIEW:
 							{ this.txtReward.text = GoogleDocsLocalization.Instance.Get("review"); break; }
-						case 11:
+						case MissionPopup.MISSION_THEKINGOFLOVE:
 							{ this.txtReward.text = GoogleDocsLocalization.Instance.Get("go"); break; }
 					}
 					this.txtReward.rectTransform.offsetMin = new Vector2(10, this.txtReward.rectTransform.offsetMin.y);
@@ -153,7 +153,7 @@ public class UIMissionItem : EnhancedScrollerCellView
 			// clearCount - 1 would be -1.
 			int goal = this.data.goals[clearCount - 1];
 
-			if (this.data.index == 0)
+			if (this.data.index == MissionPopup.MISSION_DAILY_5MIN)
 			{
 				this.txtTitle.text = string.Format(this.data.desc, TimeManager.GetMinute(goal, false));
 				this.txtDesc.text = string.Format("{0}/{1} {2}", value, this.data.goals[clearCount - 1], GoogleDocsLocalization.Instance.Get("second"));
@@ -174,17 +174,17 @@ public class UIMissionItem : EnhancedScrollerCellView
 
 		// For action missions not yet cleared, a click runs the action and re-checks instead of
 		// paying out, so no reward is granted on that click.
-		if (this.data.index == 9 || this.data.index == 10 || this.data.index == 11)
+		if (this.data.index == MissionPopup.MISSION_SHARE || this.data.index == MissionPopup.MISSION_REVIEW || this.data.index == MissionPopup.MISSION_THEKINGOFLOVE)
 		{
 			if (!this.clear)
 			{
 				switch (this.data.index)
 				{
-					case 9:
+					case MissionPopup.MISSION_SHARE:
 						{ OptionPopup.Instance.OnBtnShare(); break; }
-					case 10:
+					case MissionPopup.MISSION_REVIEW:
 						{ OptionPopup.Instance.OnBtnReview(); break; }
-					case 11:
+					case MissionPopup.MISSION_THEKINGOFLOVE:
 						{ GamePanel.Instance.OnBtnPromotion(); break; }
 				}
 
