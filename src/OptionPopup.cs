@@ -26,11 +26,11 @@ public class OptionPopup : BasePopup<OptionPopup>
 	
 	public override void Show()
 	{
-		// Login types 2 and 3 each show one logout button. Types 0 and 1 show every login button.
+		// Facebook and Google logins each show one logout button. No login or a guest shows every login button.
 		// Any other value leaves the buttons as they were.
 		switch (UserData.Current.LoginType)
 		{
-			case 2:
+			case UserData.LOGIN_FACEBOOK:
 			{
                 for (int i = 0; i < btnLogin.Length; i++)
                 {
@@ -42,7 +42,7 @@ public class OptionPopup : BasePopup<OptionPopup>
             }
 			break;
 
-			case 3:
+			case UserData.LOGIN_GOOGLE:
 			{
                 for (int i = 0; i < btnLogin.Length; i++)
                 {
@@ -54,8 +54,8 @@ public class OptionPopup : BasePopup<OptionPopup>
             }
 			break;
 
-			case 0:
-			case 1:
+			case UserData.LOGIN_NONE:
+			case UserData.LOGIN_GUEST:
 			{
 				// This loop indexes btnLogout with btnLogin's index, so btnLogout must be at least
 				// as long as btnLogin.

@@ -43,9 +43,9 @@ public class RankingPanel : SSingleton<RankingPanel>, IEnhancedScrollerDelegate
 
     public void Refresh()
     {
-        // The first two tabs can be used only when LoginType is 2. Otherwise only the remaining
+        // The first two tabs can be used only with a Facebook login. Otherwise only the remaining
         // tab stays selectable.
-        if (UserData.Current.LoginType == 2)
+        if (UserData.Current.LoginType == UserData.LOGIN_FACEBOOK)
         {
             buttons[0].interactable = true;
 

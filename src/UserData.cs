@@ -179,7 +179,7 @@ public class UserData
     }
     public int LoginType
     {
-        get { return UserDataManager.GetInt(KEY_LOGIN_TYPE, 0); }
+        get { return UserDataManager.GetInt(KEY_LOGIN_TYPE, LOGIN_NONE); }
         set { UserDataManager.SetInt(KEY_LOGIN_TYPE, value); }
     }
     public string FacebookID

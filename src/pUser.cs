@@ -22,7 +22,7 @@ public class pUser
 		UserID = UserData.Current.ID;
 		Locale = UserData.Current.Locale;
 		GoogleID = UserData.Current.GoogleID;
-		if(UserData.Current.LoginType == 3) { // Google
+		if(UserData.Current.LoginType == UserData.LOGIN_GOOGLE) {
 			PictureURL = GooglePlayManager.Instance.player.iconImageUrl;
 		}
 		FacebookID = UserData.Current.FacebookID;
