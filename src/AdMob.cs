@@ -52,8 +52,8 @@ public class AdMob : SSingleton<AdMob>
 
         // create interstitial ad
         BannerInterstitial = new InterstitialAd(AppData.ADMOB_INTERSTITIONAL_ID);
-        AdRequest interstitialRequestPopup = new AdRequest.Builder().Build();
-        BannerInterstitial.LoadAd(interstitialRequestPopup);
+        AdRequest requestInterstitial = new AdRequest.Builder().Build();
+        BannerInterstitial.LoadAd(requestInterstitial);
         BannerInterstitial.AdClosed += delegate (System.Object sender, EventArgs e)
         {
 	        // Requests the next interstitial on every close, so a later ShowInterstitial can find

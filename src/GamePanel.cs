@@ -324,13 +324,13 @@ public class GamePanel : BasePanel
     /// </summary>
     private void OnTimeChanged(long time)
     {
-        var interval = time - UserData.Current.RollsTime;
+        var elapsed = time - UserData.Current.RollsTime;
 
-        while(UserData.Current.Rolls < UserData.Current.RollsMax && interval >= UserData.Current.RollsInterval)
+        while(UserData.Current.Rolls < UserData.Current.RollsMax && elapsed >= UserData.Current.RollsInterval)
         {
             UserData.Current.Rolls += ROLLS_RESTORE;
-            interval -= UserData.Current.RollsInterval;
-            UserData.Current.RollsTime = TimeManager.CurrentTime - interval;
+            elapsed -= UserData.Current.RollsInterval;
+            UserData.Current.RollsTime = TimeManager.CurrentTime - elapsed;
             if (UserData.Current.Rolls > UserData.Current.RollsMax)
             {
                 UserData.Current.Rolls = UserData.Current.RollsMax;
@@ -340,7 +340,7 @@ public class GamePanel : BasePanel
         var id = UserData.Current.PushIdRolls;
         if (UserData.Current.Rolls < UserData.Current.RollsMax)
         {
-            this.txtRollChargeTime.text = GoogleDocsLocalization.Instance.Format("rolls_charge", TimeManager.ToString(UserData.Current.RollsInterval - interval, TimeManager.TimeFormat.MS));
+            this.txtRollChargeTime.text = GoogleDocsLocalization.Instance.Format("rolls_charge", TimeManager.ToString(UserData.Current.RollsInterval - elapsed, TimeManager.TimeFormat.MS));
 
             if (id != -1)
             {
@@ -533,9 +533,9 @@ public class GamePanel : BasePanel
         {
             case 1:
                 {
-                    long max = (long)(room.Value);
-                    Score += max;
-                    UIMessage.Instance.Show(GoogleDocsLocalization.Instance.Get(string.Format("message_room_{0:00}", room.Type)), string.Format(GoogleDocsLocalization.Instance.Get("message_money_increase"), max));
+                    long amount = (long)(room.Value);
+                    Score += amount;
+                    UIMessage.Instance.Show(GoogleDocsLocalization.Instance.Get(string.Format("message_room_{0:00}", room.Type)), string.Format(GoogleDocsLocalization.Instance.Get("message_money_increase"), amount));
                     // Units digit 1 to 4 maps to mission counters 0 to 3.
                     UserData.Current.Mission[room.Type % 10 - 1]++;
                 }
@@ -543,18 +543,18 @@ public class GamePanel : BasePanel
             case 2:
                 {
                     // Value is a fraction of the current score, so a score of 0 gains nothing.
-                    long max = (long)(Score * (room.Value));
-                    Score += max;
-                    UIMessage.Instance.Show(GoogleDocsLocalization.Instance.Get(string.Format("message_room_{0:00}", room.Type)), string.Format(GoogleDocsLocalization.Instance.Get("message_money_increase"), max));
+                    long amount = (long)(Score * (room.Value));
+                    Score += amount;
+                    UIMessage.Instance.Show(GoogleDocsLocalization.Instance.Get(string.Format("message_room_{0:00}", room.Type)), string.Format(GoogleDocsLocalization.Instance.Get("message_money_increase"), amount));
                 }
                 break;
             case 3:
                 {
-                    long max = (long)(room.Value);
+                    long amount = (long)(room.Value);
                     // The setter clamps the result at zero, but the message still shows the full
                     // amount.
-                    Score -= max;
-                    UIMessage.Instance.Show(GoogleDocsLocalization.Instance.Get(string.Format("message_room_{0:00}", room.Type)), string.Format(GoogleDocsLocalization.Instance.Get("message_money_decrease"), max));
+                    Score -= amount;
+                    UIMessage.Instance.Show(GoogleDocsLocalization.Instance.Get(string.Format("message_room_{0:00}", room.Type)), string.Format(GoogleDocsLocalization.Instance.Get("message_money_decrease"), amount));
                 }
                 break;
             case 4:

@@ -76,21 +76,21 @@ public class MissionPopup : BasePopup<MissionPopup>, IEnhancedScrollerDelegate
     
     public bool CheckAll()
     {
-        bool b = false;
+        bool reached = false;
 
         for (int i = 0; i < DataManager.Mission.GetCount(); i++)
         {
             // |= avoids short-circuiting, so every mission is checked and its achievements
             // unlocked even after one has returned true.
-            b |= Check(i);
+            reached |= Check(i);
         }
 
-        return b;
+        return reached;
     }
 
     public bool Check(int index)
     {
-        int j = UserData.Current.MissionComplete[index];
+        int tier = UserData.Current.MissionComplete[index];
 
         int current = 0;
 
@@ -110,22 +110,22 @@ public class MissionPopup : BasePopup<MissionPopup>, IEnhancedScrollerDelegate
 
         MissionData.Data mission = DataManager.Mission.GetData(index);
 
-        if (j < mission.goals.Length)
+        if (tier < mission.goals.Length)
         {
-            bool b = current >= mission.goals[j];
+            bool reached = current >= mission.goals[tier];
 
-            if (index >= MISSION_REAL_ESTATE && index <= MISSION_TAX && b && GooglePlayConnection.Instance.IsConnected)
+            if (index >= MISSION_REAL_ESTATE && index <= MISSION_TAX && reached && GooglePlayConnection.Instance.IsConnected)
             {
-                // Unlocks the achievement for every tier up to j, not just tier j. For example, j
-                // = 2 unlocks goals[0], goals[1] and goals[2], catching tiers reached while signed
-                // out.
-                for (int i = 0; i <= j; i++)
+                // Unlocks the achievement for every tier up to this one, not just this tier. For
+                // example, tier 2 unlocks goals[0], goals[1] and goals[2], catching tiers reached
+                // while signed out.
+                for (int i = 0; i <= tier; i++)
                 {
                     GooglePlayManager.Instance.UnlockAchievement(string.Format(ACHIEVEMENT_NAME_FORMAT[index - MISSION_REAL_ESTATE], mission.goals[i]));
                 }
             }
 
-            return b;
+            return reached;
         }
         else return false;
     }

@@ -49,12 +49,12 @@ public class SpriteManager : SSingleton<SpriteManager>, ISerializationCallbackRe
 		for (int i = 0, nCount = Atlas.Length; i < nCount; ++i)
 		{
 			Sprite[] sprites = Resources.LoadAll<Sprite>(Atlas[i]);
-			Dictionary<string, Sprite> spriter = new Dictionary<string, Sprite> ();
+			Dictionary<string, Sprite> atlasSprites = new Dictionary<string, Sprite> ();
 			for (int j = 0, jCount = sprites.Length; j < jCount; ++j)
 			{
-				spriter.Add (sprites[j].name, sprites[j]);
+				atlasSprites.Add (sprites[j].name, sprites[j]);
 			}
-			atlas.Add (Atlas[i], spriter);
+			atlas.Add (Atlas[i], atlasSprites);
 		}
 	}
 
