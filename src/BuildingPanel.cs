@@ -127,7 +127,7 @@ public class BuildingPanel : SSingleton<BuildingPanel>, IEnhancedScrollerDelegat
             // Income is elapsed time * Income() * 0.017, capped at Capacity(). For example, 600 *
             // 10 * 0.017 = 102. Setting both values makes the bar jump, not ease, on a building
             // switch.
-            income = destIncome = Mathf.Min(current.Capacity(), (float)(time * current.Income() * 0.017f));
+            income = destIncome = Mathf.Min(current.Capacity(), time * current.Income() * 0.017f);
 
             barIncome.maxValue = current.Capacity();
             barIncome.value = income;
@@ -170,7 +170,7 @@ public class BuildingPanel : SSingleton<BuildingPanel>, IEnhancedScrollerDelegat
         long delta = TimeManager.CurrentTime - UserData.Current.BuildingIncome[current.index];
         particleCollect.SetActive(current.IsFull(delta));
 
-        destIncome = Mathf.Min(current.Capacity(), (float)(delta * current.Income() * 0.017f));
+        destIncome = Mathf.Min(current.Capacity(), delta * current.Income() * 0.017f);
 
         bool isNext = false;
         // Only buildings that are both owned and in the data table are scanned. The first full one
