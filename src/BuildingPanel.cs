@@ -175,9 +175,9 @@ public class BuildingPanel : SSingleton<BuildingPanel>, IEnhancedScrollerDelegat
         bool isNext = false;
         // Only buildings that are both owned and in the data table are scanned. The first full one
         // in index order wins.
-        int primaryCount = Mathf.Min(DataManager.Building.GetCount(), UserData.Current.BuildingCount);
+        int ownedCount = Mathf.Min(DataManager.Building.GetCount(), UserData.Current.BuildingCount);
 
-        for (int i = 0; i < primaryCount; i++)
+        for (int i = 0; i < ownedCount; i++)
         {
             delta = TimeManager.CurrentTime - UserData.Current.BuildingIncome[i];
 
