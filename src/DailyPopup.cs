@@ -226,7 +226,8 @@ public class DailyPopup : BasePopup<DailyPopup>, IEnhancedScrollerDelegate
 
     public void OnBtnLever(float velocity)
     {
-        // The first spin ever, marked by tutorial flag TUTORIAL_FIRST_DAILY, always lands on index 5 (50 rolls).
+        // The first spin ever, marked by the TUTORIAL_FIRST_DAILY flag, always lands on index 5
+        // (50 rolls).
         if (!UserData.Current.Tutorials[UserData.TUTORIAL_FIRST_DAILY])
         {
             UserData.Current.Tutorials[UserData.TUTORIAL_FIRST_DAILY] = true;

@@ -165,8 +165,8 @@ public class GamePanel : BasePanel
 
         UserDataManager.AddIntValueChangedHandler("key_user_gem", (value) =>
         {
-            // Once the player has the level-0 upgrade price in gems, the upgrade hint hand is shown at most once per
-            // tutorial flag. The upgrade-0 hint is checked before the upgrade-1 hint.
+            // Once the player has the level-0 upgrade price in gems, the upgrade hint hand is shown
+            // at most once per tutorial flag. The car hint is checked before the dice hint.
             if (UserData.Current.UpgradeLevel[UserData.UPGRADE_PLAYER] == 0 && value >= ItemUpgradePopup.Price && !UserData.Current.Tutorials[UserData.TUTORIAL_CAR_PROFILE])
             {
                 UserData.Current.Tutorials[UserData.TUTORIAL_CAR_PROFILE] = true;
